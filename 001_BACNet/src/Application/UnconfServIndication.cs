@@ -1,0 +1,23 @@
+using BACNet.Network;
+
+namespace BACNet.Application
+{
+    /// <summary>
+    /// Unconfirmed request passed up to the server user; no reply is ever sent for it.
+    /// </summary>
+    public class UnconfServIndication : AbstractServicePrimitive
+    {
+        public UnconfServIndication()
+        {
+        }
+        
+        public UnconfServIndication(NDataUnitIndication nDataUnitIndication, UnconfirmedRequsetPdu unconfRequsetPdu) : base(nDataUnitIndication)
+        {
+            this.Request        = unconfRequsetPdu.ServiceRequest;
+            this.ServiceChoice  = unconfRequsetPdu.ServiceChoice;
+        }
+
+        public UnConfirmedServiceRequest Request { get; set; }
+        public UnconfirmedServiceChoiceEnum ServiceChoice { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+namespace BACNet
+{
+    public class DateTimeValueParser : PropValueParserBase
+    {
+        public override Models.PropertyValue Parse(ComplexTag tag)
+        {
+            if (tag.SubTags.Length != 2) throw new ParsingException("Expected 2 tags of value");
+            var date = DateParser.GetDatePropertyValue((AppTag)tag.SubTags[0]);
+            var time = TimeParser.GetTimePropertyValue((AppTag)tag.SubTags[1]);
+            return new DateTimeValue{Value=new BDateTime{Date=date.Value,Time=time.Value}};
+        }
+
+        private DateValueParser DateParser = new DateValueParser();
+        private TimeValueParser TimeParser = new TimeValueParser();
+    }
+}

@@ -1,0 +1,12 @@
+namespace BACNet.Parsing.ObjectPropertyValues
+{
+  /// <summary>
+  /// Base for property values that are arrays and can be read and written by index.
+  /// </summary>
+  public abstract class ArrayBase : PropertyValue
+  {
+    public override bool IsArray { get; } = true;
+    public abstract PropertyValue Read(uint idx);
+    public abstract void Write(uint idx, PropertyValue value);
+  }
+}

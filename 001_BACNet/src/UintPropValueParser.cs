@@ -1,0 +1,36 @@
+using BACNet.Models;
+
+namespace BACNet
+{
+    public class UintPropValueParser : PropValueParserBase
+    {
+        /// <summary>
+        /// Exactly one subtag is required; a Null tag gives a null result instead of a value.
+        /// </summary>
+        public override PropertyValue Parse(ComplexTag tag)
+        {
+            var subTags = tag.SubTags;
+            if (subTags.Length != 1)
+                throw new ParsingException("Expected 1 tag of value");
+
+            var valTag = subTags[0] as AppTag;
+            if (valTag.TagType == AppTag.TypeEnum.Null)
+                return null;
+
+            return new UIntValue(valTag.ToUInt32());
+        }
+
+        /// <summary>
+        /// Every subtag is read as an unsigned value; Null tags are not checked for here.
+        /// </summary>
+        public override ArrayBase ParseArray(ComplexTag tag)
+        {
+            var array = new Models.Array<UIntValue>();
+            foreach (AppTag appTag in tag.SubTags) {
+                array.Add(new UIntValue((appTag).ToUInt32()));
+            }
+
+            return array;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace BACNet
+{
+    public class UnSpecifiedConfirmedServiceRequest : ConfirmedServiceRequest
+    {
+         
+        public override bool Specified
+        {
+            get { return false; }
+        }
+
+        public byte[] Content { get; set; }
+
+        public UnSpecifiedConfirmedServiceRequest(byte[] content)
+        {
+            Content = content;
+        }
+
+
+
+
+        public override List<byte> GetBytes()
+        {
+            return Content.ToList();
+        }
+    }
+}

@@ -1,0 +1,3 @@
+namespace ConsoleApplication1.context
+{
+}
