@@ -34,8 +34,9 @@ namespace SiemensImport
 
                 if (CommonFunc.CompareString(str, "END_VAR"))
                 {
-                    // END_VAR without an opening section adds a null tag.
-                    Tags.Add(CurrentSiemensTag);
+                    // Only a section opened above (VAR_TEMP and others are skipped) adds its tag.
+                    if (NeedParse)
+                        Tags.Add(CurrentSiemensTag);
                     NeedParse = false;
                     continue;
                 }
