@@ -10,6 +10,18 @@ namespace BACNet
             return new DateTimeValue{Value=new BDateTime{Date=date.Value,Time=time.Value}};
         }
 
+        public override Models.ArrayBase ParseArray(ComplexTag tag)
+        {
+            var array = new Models.Array<DateTimeValue>();
+            for (var i = 0; i + 1 < tag.SubTags.Length; i += 2)
+            {
+                var date = DateParser.GetDatePropertyValue((AppTag)tag.SubTags[i]);
+                var time = TimeParser.GetTimePropertyValue((AppTag)tag.SubTags[i + 1]);
+                array.Add(new DateTimeValue{Value=new BDateTime{Date=date.Value,Time=time.Value}});
+            }
+            return array;
+        }
+
         private DateValueParser DateParser = new DateValueParser();
         private TimeValueParser TimeParser = new TimeValueParser();
     }

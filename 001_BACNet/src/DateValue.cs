@@ -18,8 +18,8 @@ namespace BACNet
             Year = dateTime.Year;
             Month = dateTime.Month;
             Day = dateTime.Day;
-            // DayOfWeek numbering is used as is, so Sunday is 0 and Saturday is 6.
-            WeekDay = (int) dateTime.DayOfWeek;
+            // BACnet numbers the weekdays Monday 1 to Sunday 7.
+            WeekDay = dateTime.DayOfWeek == DayOfWeek.Sunday ? 7 : (int) dateTime.DayOfWeek;
         }
 
         /// <summary>

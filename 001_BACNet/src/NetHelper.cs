@@ -41,8 +41,9 @@ namespace BACNet
         public static byte[] CutZerosAndFfs(this byte[] source)
         {
             var sourceList = new List<byte>(source);
-            // Also strips leading 0xFF bytes, as when trimming a negative value's sign bytes.
-            while ((sourceList[0] == 0 || sourceList[0] == 0xFF) && sourceList.Count > 1)
+            // Strips a leading 0x00 or 0xFF only while the next byte keeps the same sign bit, so
+            // 128 stays 00 80 and -200 stays FF 38.
+            while (sourceList.Count > 1 && ((sourceList[0] == 0 && sourceList[1] < 0x80) || (sourceList[0] == 0xFF && sourceList[1] >= 0x80)))
                 sourceList.RemoveAt(0);
             return sourceList.ToArray();
 

@@ -13,7 +13,7 @@ using BACNet.Parsing;
 using BACNet.Service.Properties;
 using BACNet.Support;
 using BACNet.VirtualLink;
-using Microsoft.Practices.Unity;
+using Unity;
 using PropertyInfo = BACNet.Support.PropertyInfo;
 
 namespace BACNet
@@ -54,7 +54,7 @@ namespace BACNet
                                             Request = new WhoIsRequest {LowLimit = 0, HighLimit = 65535},
                                             ServiceChoice = UnconfirmedServiceChoiceEnum.WhoIs,
                                             Da = NlAddress.GlobalBroadCast(),
-                                            Np = PriorityEnum.Normal
+                                            Np = PriorityEnum.NormalMessage
                                         };
 
             DeviceDescription result = null;
@@ -120,7 +120,7 @@ namespace BACNet
                                             Request = new WhoIsRequest {LowLimit = lowLimit, HighLimit = highLimit},
                                             ServiceChoice = UnconfirmedServiceChoiceEnum.WhoIs,
                                             Da = NlAddress.GlobalBroadCast(),
-                                            Np = PriorityEnum.Normal
+                                            Np = PriorityEnum.NormalMessage
                                         };
 
             List<IPAddress> broadcasts = GetAllBroadcasts();
@@ -226,11 +226,16 @@ namespace BACNet
         }
 
         /// <summary>
+        /// The subnet broadcast address that FindDevices queries; a caller may point it elsewhere.
+        /// </summary>
+        public static IPAddress BroadcastAddress { get; set; } = IPAddress.Parse("192.168.2.255");
+
+        /// <summary>
         /// Returns the subnet broadcast addresses that FindDevices queries in order.
         /// </summary>
         public static List<IPAddress> GetAllBroadcasts()
         {
-            List<IPAddress> ret = new List<IPAddress> {IPAddress.Parse("192.168.2.255")};
+            List<IPAddress> ret = new List<IPAddress> {BroadcastAddress};
             return ret;
         }
 
@@ -337,14 +342,14 @@ namespace BACNet
                 BACNet.Models.PropertyValue pv = await ReadPropertyAsync(deviceId, mac, objectId, PropertyIdEnum.PropertyList, 0, ct);
                 UIntValue propCount = pv as UIntValue;
 
-                // The loop reads indices starting at 1 while they are below the count. If the
-                // count is not a UIntValue, the comparison is false and no entries are read.
-                for (uint? i = 1; i < propCount?.Value; i++)
+                // The loop reads indices 1 to the count inclusive. If the count is not a
+                // UIntValue, the comparison is false and no entries are read.
+                for (uint? i = 1; i <= propCount?.Value; i++)
                 {
                     ct.ThrowIfCancellationRequested();
                     BACNet.Models.PropertyValue pv2 = await ReadPropertyAsync(deviceId, mac, objectId, PropertyIdEnum.PropertyList, i, ct);
-                    EnumAbstractValue propIdVal = pv2 as EnumAbstractValue;
-                    PropertyIdEnum propId = (PropertyIdEnum) (int) propIdVal.Value;
+                    EnumValue<PropertyIdEnum> propIdVal = pv2 as EnumValue<PropertyIdEnum>;
+                    PropertyIdEnum propId = propIdVal.Value;
 
                     BACNet.Support.PropertyInfo propType = _support.GetPropertyInfo(ObjectTypeEnum.Device, propId);
 
@@ -371,7 +376,7 @@ namespace BACNet
                                                                          new ReadAccessSpecification(objectId,
                                                                                                      new List<BacNetPropertyReference>
                                                                                                      {
-                                                                                                         new BacNetPropertyReference(PropertyIdEnum.AllProperties, null)
+                                                                                                         new BacNetPropertyReference(PropertyIdEnum.All, null)
                                                                                                      })
                                                                      };
 
@@ -435,7 +440,7 @@ namespace BACNet
                 .ToList();
 
             List<ReadAccessSpecification> readAccessSpecifications = result
-                .Select(subObject => new ReadAccessSpecification(subObject.ObjectIdentifier, new List<BacNetPropertyReference> {new BacNetPropertyReference(PropertyIdEnum.AllProperties, null)}))
+                .Select(subObject => new ReadAccessSpecification(subObject.ObjectIdentifier, new List<BacNetPropertyReference> {new BacNetPropertyReference(PropertyIdEnum.All, null)}))
                 .ToList();
 
             List<ReadAccessResult> propertyValues = await ReadPropertyMultiple(device, readAccessSpecifications, ct);
@@ -596,7 +601,7 @@ namespace BACNet
                               Net = device.Id.NetworkAddress != 0 ? device.Id.NetworkAddress : (ushort?) null,
                               MacAddress = device.MacAddress
                           };
-            srequest.Np = PriorityEnum.Normal;
+            srequest.Np = PriorityEnum.NormalMessage;
             srequest.Request = request;
             return srequest;
         }

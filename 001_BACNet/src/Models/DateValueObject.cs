@@ -1,4 +1,3 @@
-using BACNet.Parsing.ObjectPropertyValues;
 
 namespace BACNet.Models
 {

@@ -52,7 +52,7 @@ namespace BACNet.Models
         {
             return _properties.Keys.OrderBy(k => k)
                 .Where(k => k!=PropertyIdEnum.PropertyList)
-                .Select(value => new EnumValue<PropertyIdEnum>(value).ToApplicationTags())
+                .SelectMany(value => new EnumValue<PropertyIdEnum>(value).ToApplicationTags())
                 .Cast<Tag>()
                 .ToArray();
         }

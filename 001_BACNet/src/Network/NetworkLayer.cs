@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using BACNet.Properties;
 using BACNet.VirtualLink;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BACNet.Network
 {

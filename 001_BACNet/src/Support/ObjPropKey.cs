@@ -1,4 +1,3 @@
-using BACNet.Encoding;
 using BACNet.Models;
 
 namespace BACNet.Support

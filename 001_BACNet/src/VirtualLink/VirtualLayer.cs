@@ -6,7 +6,7 @@ using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using BACNet.Properties;
-using Microsoft.Practices.Unity;
+using Unity;
 
 namespace BACNet.VirtualLink
 {
@@ -18,7 +18,7 @@ namespace BACNet.VirtualLink
 		/// Binds UDP port 47808 on all interfaces when the instance is created; a second instance
 		/// in the same process fails to bind.
 		/// </summary>
-		private readonly UdpClient _client = new UdpClient(new IPEndPoint(IPAddress.Any, port));
+		private readonly UdpClient _client = new UdpClient(new IPEndPoint(IPAddress.Any, port)) { EnableBroadcast = true };
 		/// <summary>
 		/// Shared across instances and overwritten by the listener thread on every received
 		/// datagram.

@@ -1,4 +1,6 @@
-namespace BACNet.Parsing.ObjectPropertyValues
+using System.Linq;
+
+namespace BACNet.Models
 {
   /// <summary>
   /// Base for property values that are arrays and can be read and written by index.
@@ -8,5 +10,8 @@ namespace BACNet.Parsing.ObjectPropertyValues
     public override bool IsArray { get; } = true;
     public abstract PropertyValue Read(uint idx);
     public abstract void Write(uint idx, PropertyValue value);
+    public abstract Tag[] GetAllTags();
+
+    public override AppTag[] ToApplicationTags() => GetAllTags().Cast<AppTag>().ToArray();
   }
 }

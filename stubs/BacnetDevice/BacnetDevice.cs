@@ -1,0 +1,107 @@
+// Stand-in for a BACnet device on the network. No device is here, so this one is built from the
+// stack's own device side (DeviceObject, its object models, ServerUser and
+// RemoteDeviceManagementService) and shares the host's stack and socket. Every answer comes from
+// its objects.
+using System.IO;
+using System.Linq;
+using BACNet.Application;
+using BACNet.Models;
+using BACNet.Network;
+using BACNet.Services;
+using BACNet.VirtualLink;
+
+namespace BACNet.Stubs
+{
+    public class BacnetDevice
+    {
+        public DeviceObject Device { get; }
+        private readonly ILayer _layer;
+        private readonly RemoteDeviceManagementService _rdm;
+
+        public BacnetDevice(uint instanceNumber, IDataLayer dataLayer, ILayer layer, ILogger logger)
+        {
+            Device = new DeviceObject(instanceNumber);
+            Device.AddObject(new AnalogInput(1) { PresentValue = 21.5f });
+            Device.AddObject(new BinaryValue(1));
+            _layer = layer;
+            _rdm = new RemoteDeviceManagementService(logger, layer);
+            // The network layer does not pass up NPDUs for network 0xFFFF, so Who-Is is heard here.
+            dataLayer.Indication += (s, e) => OnDataIndication(e);
+            layer.ServerUser.ConfirmedServiceIndication += (s, e) => OnConfirmedRequest(e);
+        }
+
+        private void OnDataIndication(DataLinkDataUnitIndication e)
+        {
+            // Skips the NPDU header: version, control, destination, source and hop count.
+            var npdu = e.Data.ToArray();
+            var control = (ProtocolControlInformation.ControlByte) npdu[1];
+            if (control.HasFlag(ProtocolControlInformation.ControlByte.NetworkLayerMessage))
+                return;
+            var pos = 2;
+            if (control.HasFlag(ProtocolControlInformation.ControlByte.DestinationSpecified))
+                pos += 3 + npdu[pos + 2];
+            if (control.HasFlag(ProtocolControlInformation.ControlByte.SourceSpecified))
+                pos += 3 + npdu[pos + 2];
+            if (control.HasFlag(ProtocolControlInformation.ControlByte.DestinationSpecified))
+                pos++;
+
+            var apdu = PduParser.SParse(new MemoryStream(npdu, pos, npdu.Length - pos), true) as UnconfirmedRequsetPdu;
+            var whoIs = apdu?.ServiceRequest as WhoIsRequest;
+            if (whoIs == null)
+                return;
+            var instance = Device.ObjectIdentifier.InstanceNumber;
+            if (instance < (whoIs.LowLimit ?? 0) || instance > (whoIs.HighLimit ?? uint.MaxValue))
+                return;
+
+            _rdm.IAmDevice(new IAmRequest
+            {
+                IamDeviceIdentifier = Device.ObjectIdentifier,
+                MaxApduLengthAccepted = Device.MaxApduLengthAccepted,
+                SegmentationSupported = Device.SegmentationSupported,
+                VendorId = Device.VendorId
+            }, new Ici { DestinationAddress = new NlAddress { MacAddress = e.Source.GetBytes() }, NetworkPriority = PriorityEnum.NormalMessage });
+        }
+
+        private void OnConfirmedRequest(ConfServIndication e)
+        {
+            var content = new MemoryStream(((UnSpecifiedConfirmedServiceRequest) e.Request).Content);
+            var response = new ConfServResponse(e);
+            try
+            {
+                if (e.ServiceChoice == ConfirmedServiceChoiceEnum.ReadProperty)
+                {
+                    var request = (ReadPropertyRequest) new ReadPropertyRequestParser().Parse(content);
+                    response.ServiceResponse = new ServiceResponse(new ReadPropertyAck
+                    {
+                        ObjectIdentifier = request.ObjectIdentifier,
+                        PropertyIdentifier = request.PropertyIdentifier,
+                        PropertyArrayIndex = request.PropertyArrayIndex,
+                        PropertyValue = Find(request.ObjectIdentifier).ReadProperty(request.PropertyIdentifier, request.PropertyArrayIndex)
+                    });
+                }
+                else if (e.ServiceChoice == ConfirmedServiceChoiceEnum.ReadPropertyMultiple)
+                {
+                    var request = (ReadPropertyMultipleRequest) new ReadPropertyMultipleRequestParser().Parse(content);
+                    response.ServiceResponse = new ServiceResponse(new ReadPropertyMultipleAck(request.ReadAccessSpecifications.Select(spec =>
+                        new ReadAccessResult(spec.ObjectIdentifier, Find(spec.ObjectIdentifier).ReadPropertyMultiple(spec.ListOfPropertyReferences)))));
+                }
+                else
+                    response.ServiceResponse = new ServiceResponse(RejectReasonEnum.UnrecognizedService);
+            }
+            catch (ObjectNotFoundException)
+            {
+                response.ServiceResponse = new ServiceResponse(new Error(Error.ClassEnum.Object, Error.CodeEnum.UnknownObject));
+            }
+            catch (PropertyException)
+            {
+                response.ServiceResponse = new ServiceResponse(new Error(Error.ClassEnum.Property, Error.CodeEnum.UnknownProperty));
+            }
+            _layer.ServerUser.Send(response);
+        }
+
+        private ObjectBase Find(ObjectIdentifier id)
+        {
+            return id == Device.ObjectIdentifier ? (ObjectBase) Device : Device.Get(id);
+        }
+    }
+}
