@@ -168,10 +168,10 @@ namespace mitsubishi_slmp_import
                 var mtype = type;
                 int pos1 = mtype.IndexOf("[0..");
                 int pos2 = mtype.IndexOf(']');
-                // Expects the form "ARRAY [0..n] OF T". The number after "[0.." becomes arraySize
-                // and the text after "OF " becomes the element type. Example: "ARRAY [0..9] OF
-                // REAL" gives arraySize 9 and type "REAL".
-                arraySize = int.Parse(mtype.Substring(pos1 + 4, pos2 - pos1 - 4));
+                // Expects the form "ARRAY [0..n] OF T". The n + 1 elements become arraySize and the
+                // text after "OF " becomes the element type. Example: "ARRAY [0..9] OF REAL" gives
+                // arraySize 10 and type "REAL".
+                arraySize = int.Parse(mtype.Substring(pos1 + 4, pos2 - pos1 - 4)) + 1;
                 int pos3 = mtype.IndexOf("OF ");
                 type = mtype.Substring(pos3 + 3);
             }
@@ -194,7 +194,7 @@ namespace mitsubishi_slmp_import
                         string ConvertedType = ConvertType(ref type);
                         if (type == "BOOL")
                         {
-                            if (memArea == "Special register (SD)" || memArea == "Data Register (D)")
+                            if (memArea == "Special register (SD)-Word" || memArea == "Data Register (D)-Word")
                             {
                                 int bitn = int.Parse(bitNum);
                                 int adr = start;
