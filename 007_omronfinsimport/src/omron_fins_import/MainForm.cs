@@ -279,9 +279,9 @@ namespace omron_fins_import
               // Neither name goes through the duplicate check below.
               if (a[1] == "COUNTER")
               {
-                Symbol symbol1 = new Symbol(a[0] + "_CF", type, t, "Completion Flag", "Counter Area (TIM)", memAddress, bitNum, arrayLength, a[3]);
+                Symbol symbol1 = new Symbol(a[0] + "_CF", type, t, "Completion Flag", "Counter Area (CNT)", memAddress, bitNum, arrayLength, a[3]);
                 Symbols.Add(symbol1);
-                Symbol symbol2 = new Symbol(a[0] + "_PV", type, t, "PV", "Counter Area (TIM)", memAddress, bitNum, arrayLength, a[3]);
+                Symbol symbol2 = new Symbol(a[0] + "_PV", type, t, "PV", "Counter Area (CNT)", memAddress, bitNum, arrayLength, a[3]);
                 Symbols.Add(symbol2);
               }
               else if (a[1] == "TIMER")
