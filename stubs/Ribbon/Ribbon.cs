@@ -161,7 +161,7 @@ namespace System.Windows.Forms
     public class RibbonTab
     {
         internal readonly TabPage Page = new TabPage();
-        private readonly FlowLayoutPanel _flow = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false };
+        private readonly FlowLayoutPanel _flow = new FlowLayoutPanel { Dock = DockStyle.Fill, WrapContents = false, AutoScroll = true };
 
         public RibbonTab()
         {
@@ -181,12 +181,12 @@ namespace System.Windows.Forms
     public class RibbonPanel
     {
         internal readonly GroupBox Box = new GroupBox();
-        private readonly FlowLayoutPanel _flow = new FlowLayoutPanel { AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, Location = new Point(3, 16), MaximumSize = new Size(0, 76) };
+        private readonly ItemFlow _flow = new ItemFlow { FlowDirection = FlowDirection.TopDown, Location = new Point(3, 16), Height = 66 };
 
         public RibbonPanel()
         {
             Box.Controls.Add(_flow);
-            _flow.SizeChanged += (s, e) => Box.Size = new Size(_flow.Right + 3, 100);
+            _flow.SizeChanged += (s, e) => Box.Size = new Size(_flow.Right + 3, 84);
             Items = new RibbonItemCollection(item => _flow.Controls.Add(item.Control), item => _flow.Controls.Remove(item.Control));
         }
 
@@ -197,6 +197,23 @@ namespace System.Windows.Forms
         }
 
         public RibbonItemCollection Items { get; }
+
+        /// <summary>
+        /// Items run down in columns of two; the panel is as wide as its columns.
+        /// </summary>
+        private class ItemFlow : FlowLayoutPanel
+        {
+            protected override void OnLayout(LayoutEventArgs e)
+            {
+                base.OnLayout(e);
+                var width = 0;
+                foreach (Control item in Controls)
+                    width = Math.Max(width, item.Right + item.Margin.Right);
+                if (width != Width)
+                    Width = width;
+            }
+        }
+
         public bool ButtonMoreEnabled { get; set; }
         public bool ButtonMoreVisible { get; set; }
 

@@ -4,6 +4,8 @@ using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Importers.Tests
 {
     /// <summary>

@@ -85,6 +85,10 @@ namespace snmp_import
         int LookupNodesIndex;
         readonly List<string> Log = new List<string>();
         bool BreakTranslate;
+        /// <summary>
+        /// Output streams of each tool run still open; the run ends when both have ended.
+        /// </summary>
+        int TranslateStreams, WalkStreams, GetStreams;
 
         public MainForm()
         {
@@ -220,9 +224,9 @@ namespace snmp_import
 
         /// <summary>
         /// Both MIB folders must exist, otherwise the program exits with code 1. The paths reach
-        /// the Net-SNMP tools with forward slashes, joined by ";" in the -M argument. The first
-        /// program argument names a JSON device configuration. If it cannot be parsed, Config stays
-        /// null and the tools run with community "public" and -v1.
+        /// the Net-SNMP tools with forward slashes, joined by the path separator in the -M
+        /// argument. The first program argument names a JSON device configuration. If it cannot be
+        /// parsed, Config stays null and the tools run with community "public" and -v1.
         /// </summary>
         void ParseProgramArgs()
         {
@@ -463,7 +467,7 @@ namespace snmp_import
             InitNodesForLevel();
             snmptranslate = new Process();
             snmptranslate.StartInfo.FileName = Path.Combine(ExecPath, "snmptranslate.exe");
-            snmptranslate.StartInfo.Arguments = " -M \"" + MibPath + "\";\"" + StandardMibPath + "\" -m " + QuoteArgument(SelectedMib) + " -Pu -Tp -Td";
+            snmptranslate.StartInfo.Arguments = " -M \"" + MibPath + "\"" + Path.PathSeparator + "\"" + StandardMibPath + "\" -m " + QuoteArgument(SelectedMib) + " -Pu -Tp -Td";
             snmptranslate.StartInfo.WorkingDirectory = DataPath;
             snmptranslate.StartInfo.UseShellExecute = false;
             snmptranslate.StartInfo.RedirectStandardOutput = true;
@@ -476,6 +480,7 @@ namespace snmp_import
             {
                 if (snmptranslate.Start())
                 {
+                    TranslateStreams = 2;
                     AddToLog("------------------ snmptranslate -----------------------");
                     AddToLog(snmptranslate.StartInfo.Arguments);
                     snmptranslate.BeginOutputReadLine();
@@ -489,7 +494,7 @@ namespace snmp_import
         }
 
         /// <summary>
-        /// A null line is the end of stderr. Either stream ending finishes the parse, and
+        /// A null line is the end of stderr. The parse finishes when both streams have ended, and
         /// OnSnmpTranslateEnded does its work only once.
         /// </summary>
         void Snmptranslate_ErrorDataReceived(object sender, DataReceivedEventArgs e)
@@ -502,7 +507,7 @@ namespace snmp_import
             {
                 AddToLog(e.Data);
             }
-            else
+            else if (System.Threading.Interlocked.Decrement(ref TranslateStreams) == 0)
             {
                 OnSnmpTranslateEnded();
             }
@@ -610,7 +615,7 @@ namespace snmp_import
                                       ProcessTSPB.Value = ParseProgress;
                                   }));
             }
-            else
+            else if (System.Threading.Interlocked.Decrement(ref TranslateStreams) == 0)
             {
                 OnSnmpTranslateEnded();
             }
@@ -1618,13 +1623,13 @@ namespace snmp_import
                 string cversion = "-v1";
                 if (Config != null && Config.Properties.version == "V_02")
                 {
-                    cversion = "-v2";
+                    cversion = "-v2c";
                 }
                 if (Config != null && Config.Properties.version == "V_03")
                 {
                     cversion = "-v3";
                 }
-                string par = cversion+" -M \"" + MibPath + "\";\"" + StandardMibPath + "\" -c " + QuoteArgument(community);
+                string par = cversion+" -M \"" + MibPath + "\"" + Path.PathSeparator + "\"" + StandardMibPath + "\" -c " + QuoteArgument(community);
                 if (cversion == "-v3")
                 {
                     par += " -l " + QuoteArgument(Config.Properties.securityLevel) + " -u " + QuoteArgument(Config.Properties.securityName);
@@ -1651,6 +1656,7 @@ namespace snmp_import
                 {
                     if (snmpwalk.Start())
                     {
+                        WalkStreams = 2;
                         StartWalkWatchdog();
                         AddToLog("------------------ snmpwalk -----------------------", true);
                         AddToLog(HideSecrets(snmpwalk.StartInfo.Arguments), true);
@@ -1694,7 +1700,7 @@ namespace snmp_import
                     return;
                 }
             }
-            else
+            else if (System.Threading.Interlocked.Decrement(ref WalkStreams) == 0)
             {
                 OnWalkEnded();
             }
@@ -1742,7 +1748,7 @@ namespace snmp_import
                     {
                         for (int i = 0; i < dataSet1.Tables[0].Rows.Count; i++)
                         {
-                            if (dataSet1.Tables[0].Rows[i].Field<string>(3) == oid + ".0")
+                            if (dataSet1.Tables[0].Rows[i].Field<string>(3) == oid)
                             {
                                 dataSet1.Tables[0].Rows[i].SetField(4, value);
                             }
@@ -1760,14 +1766,14 @@ namespace snmp_import
                                   }));
                 }
             }
-            else
+            else if (System.Threading.Interlocked.Decrement(ref WalkStreams) == 0)
             {
                 OnWalkEnded();
             }
         }
 
         /// <summary>
-        /// Reached from the end of either output stream, from the watchdog and from the stop
+        /// Reached from the end of both output streams, from the watchdog and from the stop
         /// button. The lock and the null check let only the first caller finish the walk. Invoke
         /// throws InvalidOperationException when the form's handle no longer exists, e.g. while
         /// closing, and that case is ignored.
@@ -2089,13 +2095,13 @@ namespace snmp_import
                 string cversion = "-v1";
                 if (Config != null && Config.Properties.version == "V_02")
                 {
-                    cversion = "-v2";
+                    cversion = "-v2c";
                 }
                 if (Config != null && Config.Properties.version == "V_03")
                 {
                     cversion = "-v3";
                 }
-                string par = cversion+" -t 5 -r 0 -M \"" + MibPath + "\";\"" + StandardMibPath + "\" -c " + QuoteArgument(community);
+                string par = cversion+" -t 5 -r 0 -M \"" + MibPath + "\"" + Path.PathSeparator + "\"" + StandardMibPath + "\" -c " + QuoteArgument(community);
                 if (cversion == "-v3")
                 {
                     par += " -l " + QuoteArgument(Config.Properties.securityLevel) + " -u " + QuoteArgument(Config.Properties.securityName);
@@ -2133,6 +2139,7 @@ namespace snmp_import
                 {
                     if (snmpget.Start())
                     {
+                        GetStreams = 2;
                         AddToLog("------------------ snmpget -----------------------", true);
                         AddToLog(HideSecrets(snmpget.StartInfo.Arguments), true);
                         snmpget.BeginOutputReadLine();
@@ -2202,7 +2209,7 @@ namespace snmp_import
                     TimeoutGet = true;
                 }
             }
-            else
+            else if (System.Threading.Interlocked.Decrement(ref GetStreams) == 0)
             {
                 OnSnmpGetEnded();
             }
@@ -2257,7 +2264,7 @@ namespace snmp_import
                     SetValueToDataset(oid, value);
                 }
             }
-            else
+            else if (System.Threading.Interlocked.Decrement(ref GetStreams) == 0)
             {
                 OnSnmpGetEnded();
             }
@@ -2744,7 +2751,7 @@ namespace snmp_import
             // 
             MainTree.CheckBoxes = true;
             resources.ApplyResources(MainTree, "MainTree");
-            MainTree.DrawMode = TreeViewDrawMode.OwnerDrawAll;
+            MainTree.DrawMode = TreeViewDrawMode.OwnerDrawText;
             MainTree.HideSelection = false;
             MainTree.ImageList = MainTreeImageList;
             MainTree.Name = "MainTree";
@@ -2828,8 +2835,6 @@ namespace snmp_import
                     accessDataGridViewTextBoxColumn,
                     oidDataGridViewTextBoxColumn,
                     valueDataGridViewTextBoxColumn});
-            MainDGV.DataMember = "Table1";
-            MainDGV.DataSource = dataSet1;
             resources.ApplyResources(MainDGV, "MainDGV");
             MainDGV.Name = "MainDGV";
             MainDGV.ReadOnly = true;
@@ -3272,6 +3277,8 @@ namespace snmp_import
             ((ISupportInitialize)MainDGV).EndInit();
             ((ISupportInitialize)dataSet1).EndInit();
             ((ISupportInitialize)dataTable1).EndInit();
+            MainDGV.DataMember = "Table1";
+            MainDGV.DataSource = dataSet1;
             panel1.ResumeLayout(false);
             statusStrip1.ResumeLayout(false);
             statusStrip1.PerformLayout();
