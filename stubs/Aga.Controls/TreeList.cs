@@ -1,8 +1,12 @@
 // Stand-in for the Aga.Controls tree list that 003 and 004 show their tags in; no package registry
 // here serves it. A ListView whose rows are the model's nodes; a RowExpander in a row opens and
-// closes that node's children. Each row's DataContext is its model object, TreeNode.Tag.
+// closes that node's children. A row binds to its TreeNode: "Tag.Name" and "Name" both reach the
+// model object's Name.
+using System;
 using System.Collections;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -17,19 +21,35 @@ namespace Aga.Controls.Tree
     }
 
     /// <summary>
-    /// One visible row: a model object at its depth in the tree.
+    /// One visible row: a model object at its depth in the tree. Besides Tag it shows the model
+    /// object's own properties, and passes on their change notifications.
     /// </summary>
-    public class TreeNode
+    public class TreeNode : CustomTypeDescriptor, INotifyPropertyChanged
     {
         internal TreeNode(object tag, int level)
         {
             Tag = tag;
             Level = level;
+            if (tag is INotifyPropertyChanged source)
+                source.PropertyChanged += (s, e) => PropertyChanged?.Invoke(this, e);
         }
 
         public object Tag { get; }
         public int Level { get; }
         public bool IsExpanded { get; internal set; }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public override PropertyDescriptorCollection GetProperties() => GetProperties(null);
+
+        public override PropertyDescriptorCollection GetProperties(Attribute[] attributes)
+        {
+            var own = TypeDescriptor.GetProperties(this, attributes, true).Cast<PropertyDescriptor>();
+            var tag = Tag == null ? Enumerable.Empty<PropertyDescriptor>() : TypeDescriptor.GetProperties(Tag, attributes).Cast<PropertyDescriptor>();
+            return new PropertyDescriptorCollection(own.Concat(tag.Where(p => own.All(o => o.Name != p.Name))).ToArray());
+        }
+
+        public override object GetPropertyOwner(PropertyDescriptor pd) => pd.ComponentType.IsInstanceOfType(this) ? this : Tag;
     }
 
     public class TreeList : ListView
@@ -72,19 +92,10 @@ namespace Aga.Controls.Tree
                     _rows.RemoveAt(index);
         }
 
-        private int AddChildren(object parent, int level, int index)
+        private void AddChildren(object parent, int level, int index)
         {
             foreach (var child in _model.GetChildren(parent))
                 _rows.Insert(index++, new TreeNode(child, level));
-            return index;
-        }
-
-        protected override DependencyObject GetContainerForItemOverride() => new ListViewItem();
-
-        protected override void PrepareContainerForItemOverride(DependencyObject element, object item)
-        {
-            base.PrepareContainerForItemOverride(element, item);
-            ((ListViewItem) element).DataContext = ((TreeNode) item).Tag;
         }
     }
 

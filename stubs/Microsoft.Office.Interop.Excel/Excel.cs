@@ -41,7 +41,7 @@ namespace Microsoft.Office.Interop.Excel
             throw Application.Missing();
         }
 
-        public Workbook Open(string fileName, object updateLinks = null, object readOnly = null)
+        public Workbook Open(string Filename, object UpdateLinks = null, object ReadOnly = null)
         {
             throw Application.Missing();
         }
@@ -51,8 +51,9 @@ namespace Microsoft.Office.Interop.Excel
     {
         public Sheets Sheets => throw Application.Missing();
 
-        public void SaveAs(object fileName, object fileFormat, object password, object writeResPassword, object readOnlyRecommended, object createBackup,
-            XlSaveAsAccessMode accessMode, object conflictResolution, object addToMru, object textCodepage, object textVisualLayout, object local)
+        public void SaveAs(object fileName, object fileFormat = null, object password = null, object writeResPassword = null, object readOnlyRecommended = null,
+            object createBackup = null, XlSaveAsAccessMode accessMode = XlSaveAsAccessMode.xlNoChange, object conflictResolution = null, object addToMru = null,
+            object textCodepage = null, object textVisualLayout = null, object local = null)
         {
             throw Application.Missing();
         }
@@ -65,7 +66,7 @@ namespace Microsoft.Office.Interop.Excel
 
     public class Sheets
     {
-        public object this[object index] => throw Application.Missing();
+        public dynamic this[object index] => throw Application.Missing();
     }
 
     public class Worksheet
@@ -85,6 +86,12 @@ namespace Microsoft.Office.Interop.Excel
     public class Range
     {
         public object this[object row, object column]
+        {
+            get => throw Application.Missing();
+            set => throw Application.Missing();
+        }
+
+        public dynamic Value
         {
             get => throw Application.Missing();
             set => throw Application.Missing();

@@ -612,7 +612,7 @@ namespace DlmsImport
                         string datatype = ConvertDataType(item.GetDataType(2));
                         // Unknown tags are added directly to the group node, bypassing
                         // AddElementToTable, so their names are not split here.
-                        DlmsTag tag = new DlmsTag(name: name, FullName: fullname, OBIS: item.Name.ToString(), DataType: datatype, DlmsType: dlmstype, Scale: "", Unit: "", AttributeIndex: "", CaptureObjects: "", Comment: "");
+                        DlmsTag tag = new DlmsTag(NameIn: name, FullNameIn: fullname, ObisIn: item.Name.ToString(), DataTypeIn: datatype, DlmsTypeIn: dlmstype, ScaleIn: "", UnitIn: "", AttributeIndexIn: "", CaptureObjectOBISIn: "", CommentIn: "", ValueIn: "");
                         UnknownTag.Child.Add(tag);
                     }
                     ListTags.Add(UnknownTag);

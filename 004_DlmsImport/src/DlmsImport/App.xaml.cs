@@ -1,0 +1,6 @@
+namespace DlmsImport
+{
+    public partial class App : System.Windows.Application
+    {
+    }
+}
