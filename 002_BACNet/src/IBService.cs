@@ -20,6 +20,8 @@ namespace BACNet
         Task<List<ObjectBase>> GetObjects(DeviceDescription device, CancellationToken ct);
         Task<PropertyValue> ReadPropertyAsync(GlobalDeviceId deviceId, byte[] mac, ObjectIdentifier objectId, PropertyIdEnum propertyId, uint? idx, CancellationToken ct);
         Task<PropertyValue> ReadPropertyAsync(DeviceDescription device, ObjectIdentifier objectId, PropertyIdEnum propertyId, uint? idx, CancellationToken ct);
+        T GetUServiceRequest<T>(UnConfirmedServiceRequest request) where T : UnConfirmedServiceRequest;
+        T GetServiceAck<T>(ConfirmedServiceAck serviceAck) where T : ConfirmedServiceAck;
         ObservableCollection<DeviceDescription> Devices { get; }
     }
 
