@@ -35,11 +35,11 @@ namespace BACNet.Example
             container.RegisterSingleton<IBService, BACNetService>();
 
             new BacnetDevice(1001, container.Resolve<IDataLayer>(), container.Resolve<ILayer>(), container.Resolve<ILogger>());
-            BACNetService.BroadcastAddress = IPAddress.Loopback;
+            BACNetService.BroadcastAddress = IPAddress.Parse("127.255.255.255");
             var service = container.Resolve<IBService>();
             var ct = CancellationToken.None;
 
-            var device = service.FindDevice(IPAddress.Loopback, ct).Result;
+            var device = service.FindDevice(BACNetService.BroadcastAddress, ct).Result;
             Console.WriteLine("FindDevice: {0} at {1}", device.Id.DeviceNumber, device.IpAddress);
             foreach (var found in service.FindDevices(1000, 2000, ct).Result)
                 Console.WriteLine("FindDevices: {0}", found.Id.DeviceNumber);

@@ -40,12 +40,13 @@ namespace BACNet.Tests
             Container.RegisterSingleton<ILayer, Layer>();
             Container.RegisterSingleton<IBService, BACNetService>();
             Device = new BacnetDevice(1001, Container.Resolve<IDataLayer>(), Container.Resolve<ILayer>(), Container.Resolve<ILogger>());
-            BACNetService.BroadcastAddress = IPAddress.Loopback;
-            VirtaulLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(IPAddress.Loopback.GetAddressBytes(), 0);
+            // The loopback subnet's broadcast address, which needs the socket's broadcast option.
+            BACNetService.BroadcastAddress = IPAddress.Parse("127.255.255.255");
+            VirtaulLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(BACNetService.BroadcastAddress.GetAddressBytes(), 0);
             Service = Container.Resolve<IBService>();
         }
 
-        public DeviceDescription Find() => Service.FindDevice(IPAddress.Loopback, CancellationToken.None).Result;
+        public DeviceDescription Find() => Service.FindDevice(BACNetService.BroadcastAddress, CancellationToken.None).Result;
     }
 
     [CollectionDefinition("BACnet")]
