@@ -38,9 +38,9 @@ namespace BACNet
         {
             if (Year == null && Month == null && Day == null && WeekDay == null) return "ANY";
 
-            // WeekDay is cast to DayOfWeek, so it is shown by its enum name, or as "dow" when
-            // null.
-            return $"{Day?.ToString("00") ?? "dd"}.{Month?.ToString("00") ?? "MM"}.{Year?.ToString() ?? "yyyy"} {((DayOfWeek?) WeekDay)?.ToString() ?? "dow"}";
+            // WeekDay is cast to DayOfWeek, with BACnet's Sunday 7 taken modulo 7 to Sunday 0, so it
+            // is shown by its enum name, or as "dow" when null.
+            return $"{Day?.ToString("00") ?? "dd"}.{Month?.ToString("00") ?? "MM"}.{Year?.ToString() ?? "yyyy"} {((DayOfWeek?) (WeekDay % 7))?.ToString() ?? "dow"}";
         }
 
         public override bool Equals(object obj)

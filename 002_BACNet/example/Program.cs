@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using BACNet.Application;
@@ -45,7 +46,7 @@ namespace BACNet.Example
                 Console.WriteLine("FindDevices: {0}", found.Id.DeviceNumber);
 
             foreach (var property in service.GetAllProperties(device, ct).Result)
-                Console.WriteLine("  {0} = {1}", property.Id, property.Value);
+                Console.WriteLine("  {0} = {1}", property.Id, property.Value is Array array ? string.Join(", ", array.Cast<object>()) : property.Value);
 
             foreach (var obj in service.GetObjects(device, ct).Result)
             {

@@ -53,6 +53,7 @@ namespace BACNet.Tests
             Assert.Equal(7, sunday.ToApplicationTags()[0].Content[3]);
             Assert.Equal(sunday, new DateValueParser().Parse(Wrap(sunday)));
             Assert.Equal(1, new DateValue(new DateTime(2026, 12, 14)).Value.WeekDay);
+            Assert.Equal("13.12.2026 Sunday", sunday.Value.ToString());
         }
     }
 }

@@ -102,13 +102,11 @@ namespace BACNet.Application
                         break;
 
                     case PduTypeEnum.Error:
-                        // Error also ends the transaction but returns without going to Idle or
-                        // calling the callback, so the caller gets no result from this path.
                         var error     = (ErrorPdu)response;
                         RetryCount    = NumberOfRetries + 1;
                         Confirm = new ConfServConfirm(nDataUnitIndication, error.ServiceChoice, error.Error);
+                        break;
 
-                        return;
                     case PduTypeEnum.Reject:
                         var reject    = (RejectPdu)response;
                         RetryCount    = NumberOfRetries + 1;

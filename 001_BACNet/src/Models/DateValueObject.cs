@@ -1,4 +1,3 @@
-
 namespace BACNet.Models
 {
   /// <summary>
