@@ -58,7 +58,7 @@ namespace BacnetImport.Properties {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Save only the checked tags?.
+        ///   Looks up a localized string similar to Save all tags? Answer No to save only the checked ones..
         /// </summary>
         internal static string DialogSavingMessage {
             get {
