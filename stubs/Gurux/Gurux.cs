@@ -260,12 +260,14 @@ namespace Gurux.DLMS.Objects
         public object Name { get; set; }
         public ObjectType ObjectType { get; set; }
 
+        internal Dictionary<int, DataType> DataTypes { get; } = new Dictionary<int, DataType>();
+
         /// <summary>
-        /// The type of an attribute is known only once it has been read from a meter.
+        /// The type of an attribute as a saved object list gives it; None where none was given.
         /// </summary>
         public DataType GetDataType(int index)
         {
-            return DataType.None;
+            return DataTypes.TryGetValue(index, out var type) ? type : DataType.None;
         }
     }
 
@@ -326,7 +328,9 @@ namespace Gurux.DLMS.Objects
     {
         /// <summary>
         /// Reads a saved object list: one element per object, named by its type, with its logical
-        /// name in the LN attribute, e.g. &lt;Register LN="1.0.1.8.0.255" /&gt;.
+        /// name in the LN attribute, the data type of attribute n in Tn, and a register's scaler
+        /// and unit, e.g. &lt;Register LN="1.0.1.8.0.255" T2="UInt32" Scaler="0.001"
+        /// Unit="ActiveEnergy" /&gt;.
         /// </summary>
         public static GXDLMSObjectCollection Load(string path)
         {
@@ -335,12 +339,27 @@ namespace Gurux.DLMS.Objects
             {
                 var type = (ObjectType) Enum.Parse(typeof(ObjectType), element.Name.LocalName);
                 var ln = (string) element.Attribute("LN");
-                objects.Add(type == ObjectType.Register ? new GXDLMSRegister(ln)
+                var item = type == ObjectType.Register ? new GXDLMSRegister(ln)
                     : type == ObjectType.ExtendedRegister ? new GXDLMSExtendedRegister(ln)
                     : type == ObjectType.DemandRegister ? new GXDLMSDemandRegister(ln)
                     : type == ObjectType.ProfileGeneric ? new GXDLMSProfileGeneric(ln)
                     : type == ObjectType.Data ? new GXDLMSData(ln)
-                    : new GXDLMSObject { ObjectType = type, Name = ln });
+                    : new GXDLMSObject { ObjectType = type, Name = ln };
+                foreach (var attribute in element.Attributes().Where(a => a.Name.LocalName.StartsWith("T")))
+                    item.DataTypes[int.Parse(attribute.Name.LocalName.Substring(1))] = (DataType) Enum.Parse(typeof(DataType), attribute.Value);
+                var scaler = (double?) element.Attribute("Scaler") ?? 1;
+                var unit = (Unit) Enum.Parse(typeof(Unit), (string) element.Attribute("Unit") ?? "None");
+                if (item is GXDLMSRegister register)
+                {
+                    register.Scaler = scaler;
+                    register.Unit = unit;
+                }
+                else if (item is GXDLMSDemandRegister demand)
+                {
+                    demand.Scaler = scaler;
+                    demand.Unit = unit;
+                }
+                objects.Add(item);
             }
             return objects;
         }
