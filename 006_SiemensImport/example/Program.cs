@@ -19,12 +19,19 @@ namespace SiemensImport.Example
                 {
                     ++line;
                     SiemensBase block = null;
-                    if (str.StartsWith("TYPE "))
-                        block = new SiemensUserType(sr, ref line, str);
-                    else if (str.StartsWith("DATA_BLOCK "))
-                        block = new SiemensDataBlock(sr, ref line, str);
-                    else if (str.StartsWith("FUNCTION_BLOCK "))
-                        block = new SiemensFunctionBlock(sr, ref line, str);
+                    try
+                    {
+                        if (str.StartsWith("TYPE "))
+                            block = new SiemensUserType(sr, ref line, str);
+                        else if (str.StartsWith("DATA_BLOCK "))
+                            block = new SiemensDataBlock(sr, ref line, str);
+                        else if (str.StartsWith("FUNCTION_BLOCK "))
+                            block = new SiemensFunctionBlock(sr, ref line, str);
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("Line {0}: {1}", line, e.Message);
+                    }
                     if (block == null)
                         continue;
                     Console.WriteLine("{0} {1} (CanByUse {2})", str.Split(' ')[0], block.Name, block.CanByUse);
