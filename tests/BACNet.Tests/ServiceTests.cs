@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Threading;
@@ -119,8 +120,11 @@ namespace BACNet.Tests
             var list = (Array<EnumValue<PropertyIdEnum>>) _stack.Service.ReadPropertyAsync(device, ai, PropertyIdEnum.PropertyList, null, _ct).Result;
             Assert.Contains(list, v => v.Value == PropertyIdEnum.Units);
 
+            // The device's error ends the transaction at once, before the 2 s timeout.
+            var watch = Stopwatch.StartNew();
             var e = Assert.Throws<AggregateException>(() => _stack.Service.ReadPropertyAsync(device, new ObjectIdentifier(ObjectTypeEnum.AnalogInput, 9), PropertyIdEnum.PresentValue, null, _ct).Wait());
             Assert.StartsWith("Device error: class Object, code UnknownObject (device 1001", e.InnerException.Message);
+            Assert.True(watch.ElapsedMilliseconds < 1500, watch.ElapsedMilliseconds + " ms");
         }
 
         [Fact]
