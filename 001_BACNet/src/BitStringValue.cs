@@ -31,7 +31,8 @@ namespace BACNet
 			var len = (content.Length - 1)*8 - firstbyte;
 			Value = new BitArray(len);
 			for (var i = 0; i < len; i++) {
-				Value[i] = usefullBits[i];
+				// Bits are packed most significant first, so bit i is bit 7 - i % 8 of its byte.
+				Value[i] = usefullBits[i / 8 * 8 + 7 - i % 8];
 			}
 		}
 

@@ -47,9 +47,9 @@ namespace BACNet
 				case CharacterStringValue.EncodingTypeEnum.JisX0208:
 					return Encoding.GetEncoding(20932);
 				case CharacterStringValue.EncodingTypeEnum.Ucs4:
-					return Encoding.UTF32;
+					return new UTF32Encoding(true, false);
 				case CharacterStringValue.EncodingTypeEnum.Ucs2:
-					return Encoding.Unicode;
+					return Encoding.BigEndianUnicode;
 				case CharacterStringValue.EncodingTypeEnum.Iso88951:
 					return Encoding.GetEncoding(28591);
 				default:

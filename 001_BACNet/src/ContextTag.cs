@@ -13,14 +13,14 @@ namespace BACNet
 
         public override List<byte> GetBytes()
         {
-            var header = (byte) (TagNumber << 4);
+            var header = (byte) (System.Math.Min((int) TagNumber, 15) << 4);
             header |= 1 << 3; //class
             header |= (byte) (ValLenType & 7);
 
             var bytes = new List<byte> {header};
 
             // Tag number 15 or higher puts the full number in a following byte; the header nibble
-            // then holds the number shifted, not 15.
+            // then holds 15.
             if (TagNumber >= 15) //extended tag
                 bytes.Add(TagNumber);
 

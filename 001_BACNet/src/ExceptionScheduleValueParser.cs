@@ -344,15 +344,15 @@ namespace BACNet
 
 
 				}
-				// Nothing has been written yet, so there is no separator to adjust.
-				if (value == String.Empty)
+				// An entry without events wrote nothing, so there is no separator to add.
+				if (subTag2.SubTags.Length == 0)
 				{
 					continue;
 				}
 				else
 				{
-					// A trailing ";" here comes from an empty entry and is removed; otherwise the
-					// finished entry is closed with ";".
+					// The finished entry is closed with ";", unless its text already ends in one,
+					// which is then dropped.
 					if (value[value.Length - 1] == ';')
 					{
 						value = value.Substring(0, value.Length - 1);
@@ -395,9 +395,9 @@ namespace BACNet
 				case CharacterStringValue.EncodingTypeEnum.JisX0208:
 					return Encoding.GetEncoding(20932);
 				case CharacterStringValue.EncodingTypeEnum.Ucs4:
-					return Encoding.UTF32;
+					return new UTF32Encoding(true, false);
 				case CharacterStringValue.EncodingTypeEnum.Ucs2:
-					return Encoding.Unicode;
+					return Encoding.BigEndianUnicode;
 				case CharacterStringValue.EncodingTypeEnum.Iso88951:
 					return Encoding.GetEncoding(28591);
 				default:

@@ -51,7 +51,7 @@ namespace BACNet
         {
             unchecked
             {
-                return (base.GetHashCode() * 397) ^ (Value?.GetHashCode() ?? 0);
+                return (base.GetHashCode() * 397) ^ Value.EnumHash();
             }
         }
 

@@ -66,7 +66,7 @@ namespace BACNet
         {
             unchecked
             {
-                return ((ObjectIdentifier?.GetHashCode() ?? 0) * 397) ^ (Results?.GetHashCode() ?? 0);
+                return ((ObjectIdentifier?.GetHashCode() ?? 0) * 397) ^ Results.EnumHash();
             }
         }
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using BACNet.Utils;
 
 namespace BACNet
 {
@@ -72,9 +73,9 @@ namespace BACNet
         {
             unchecked
             {
-                // The list part of the hash is the reference hash, so equal specifications can
-                // hash differently.
-                return ((ObjectIdentifier?.GetHashCode() ?? 0)*397) ^ (ListOfPropertyReferences?.GetHashCode() ?? 0);
+                // The list part of the hash comes from its elements, so equal specifications hash
+                // alike.
+                return ((ObjectIdentifier?.GetHashCode() ?? 0)*397) ^ ListOfPropertyReferences.EnumHash();
             }
         }
 

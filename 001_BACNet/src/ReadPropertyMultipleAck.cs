@@ -37,10 +37,9 @@ namespace BACNet
         }
 
         /// <summary>
-        /// The hash comes from the list reference, so equal acks holding different list instances
-        /// may hash differently.
+        /// The hash comes from the list's elements, so equal acks hash alike.
         /// </summary>
-        public override int GetHashCode() => ReadAccessResults?.GetHashCode() ?? 0;
+        public override int GetHashCode() => ReadAccessResults.EnumHash();
 
         public static bool operator ==(ReadPropertyMultipleAck left, ReadPropertyMultipleAck right) => Equals(left, right);
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using BACNet.Utils;
 
 
 // ReSharper disable InconsistentNaming
@@ -36,10 +37,9 @@ namespace BACNet
         }
 
         /// <summary>
-        /// Hashing uses the list reference, not its contents, so equal requests can hash
-        /// differently.
+        /// Hashing uses the list's contents, so equal requests hash alike.
         /// </summary>
-        public override int GetHashCode() => ReadAccessSpecifications?.GetHashCode() ?? 0;
+        public override int GetHashCode() => ReadAccessSpecifications.EnumHash();
 
         public static bool operator ==(ReadPropertyMultipleRequest left, ReadPropertyMultipleRequest right)
             => Equals(left, right);

@@ -18,6 +18,17 @@ namespace BACNet
 
         public byte ActualWindowSize { get; set; }
 
+        /// <summary>
+        /// Bit 1 of the first header byte marks a negative ack and bit 0 an ack sent by a server.
+        /// </summary>
+        protected override byte[] GetHeader()
+        {
+            var headerBytes = base.GetHeader();
+            if (NegativeAck) headerBytes[0] |= 0b0000_0010;
+            if (Server) headerBytes[0] |= 0b0000_0001;
+            return headerBytes;
+        }
+
         public override List<byte> GetBytes()
         {
             var bytes = base.GetBytes();

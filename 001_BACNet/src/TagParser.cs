@@ -54,7 +54,7 @@ namespace BACNet
             if (length == 254)
             {
                 var lengthBytes = new byte[2];
-                stream.Read(lengthBytes, 0, 2);
+                if (stream.Read(lengthBytes, 0, 2) != 2) throw new ParsingException("Expected 2 length octets");
                 lengthBytes = NetHelper.ToLocalFormat(lengthBytes).ToArray();
                 length = BitConverter.ToUInt16(lengthBytes, 0);
                 return length;
@@ -63,7 +63,7 @@ namespace BACNet
             if (length == 255)
             {
                 var lengthBytes = new byte[4];
-                stream.Read(lengthBytes, 0, 4);
+                if (stream.Read(lengthBytes, 0, 4) != 4) throw new ParsingException("Expected 4 length octets");
                 lengthBytes = NetHelper.ToLocalFormat(lengthBytes).ToArray();
                 length = BitConverter.ToUInt32(lengthBytes, 0);
                 return length;

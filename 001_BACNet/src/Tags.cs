@@ -66,7 +66,8 @@ namespace BACNet
 
         public virtual List<byte> GetBytes()
         {
-            var tagHeader = (byte)(TagNumber << 4);
+            // Tag numbers of 15 or more leave 15 in the header; the number follows it.
+            var tagHeader = (byte)(Math.Min((int) TagNumber, 15) << 4);
             if (IsClass)
                 tagHeader |= 0b0000_1000;
             tagHeader |= (byte)(ValLenType & 0b111);
@@ -102,9 +103,8 @@ namespace BACNet
         {
             unchecked
             {
-                // Content hashes by array reference, so tags equal by content can still hash
-                // differently.
-                return ((Content != null ? Content.GetHashCode() : 0)*397) ^ TagNumber.GetHashCode();
+                // Content hashes by its bytes, so tags equal by content hash alike.
+                return (Content.EnumHash()*397) ^ TagNumber.GetHashCode();
             }
         }
 
@@ -160,7 +160,7 @@ namespace BACNet
         {
             unchecked
             {
-                return (base.GetHashCode()*397) ^ (SubTags?.GetHashCode() ?? 0);
+                return (base.GetHashCode()*397) ^ SubTags.EnumHash();
             }
         }
 

@@ -30,18 +30,17 @@ namespace BACNet
 				// paired.
 				int maxval = subComplexTag.SubTags.Length;
 				if (maxval % 2 != 0) throw new ParsingException("Expected pairs of time and value tags");
+				int dayStart = value.Length;
 				for (int v = 0; v < maxval; v += 2)
 				{
 
 					//	Events for one day
 					//----------------------
-					if (v != 0) value += ",";
-
 					AppTag subTag1 = (AppTag)subComplexTag.SubTags[v];
 					AppTag subTag2 = (AppTag)subComplexTag.SubTags[v + 1];
-					// An event whose value is Null is dropped, but only after its separator has
-					// been appended.
+					// An event whose value is Null is dropped, separator included.
 					if (subTag2.TagType == AppTag.TypeEnum.Null) continue;
+					if (value.Length != dayStart) value += ",";
 					TimeValue strLabel = TimeParser.GetTimePropertyValue(subTag1);
 					// Every event is written as time, type code, text length, text; for example 25
 					// as an unsigned integer gives "<time>,2,2,25" when the type code is 2.
@@ -246,9 +245,9 @@ namespace BACNet
 				case CharacterStringValue.EncodingTypeEnum.JisX0208:
 					return Encoding.GetEncoding(20932);
 				case CharacterStringValue.EncodingTypeEnum.Ucs4:
-					return Encoding.UTF32;
+					return new UTF32Encoding(true, false);
 				case CharacterStringValue.EncodingTypeEnum.Ucs2:
-					return Encoding.Unicode;
+					return Encoding.BigEndianUnicode;
 				case CharacterStringValue.EncodingTypeEnum.Iso88951:
 					return Encoding.GetEncoding(28591);
 				default:

@@ -46,8 +46,7 @@ namespace BACNet
 
 		/// <summary>
 		/// Encodes context tags 0 (object id), 1 (property id), optional 2 (array index) and the
-		/// opening/closing tag 3 around the value, in that order. Priority is never written here,
-		/// so it only affects equality and hashing.
+		/// opening/closing tag 3 around the value, and tag 4 (priority) when set, in that order.
 		/// </summary>
 		public override List<byte> GetBytes()
         {
@@ -78,6 +77,9 @@ namespace BACNet
             };
 
             tags.Add(valueTag);
+
+            if (Priority != null)
+                tags.Add(new UIntValue(Priority.Value).ToApplicationTags().First().ToContextTag(4));
 
             //transform to packets
             var packets = tags.Select(tag => tag.GetBytes()).ToList();

@@ -35,7 +35,7 @@ namespace BACNet.Example
             container.RegisterSingleton<ILayer, Layer>();
             container.RegisterSingleton<IBService, BACNetService>();
 
-            new BacnetDevice(1001, container.Resolve<IDataLayer>(), container.Resolve<ILayer>(), container.Resolve<ILogger>());
+            new BacnetDevice(1001, container.Resolve<ILayer>(), container.Resolve<ILogger>());
             BACNetService.BroadcastAddress = IPAddress.Parse("127.255.255.255");
             var service = container.Resolve<IBService>();
             var ct = CancellationToken.None;

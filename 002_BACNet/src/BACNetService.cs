@@ -44,14 +44,14 @@ namespace BACNet
         public ILogger Logger { get; set; }
 
         /// <summary>
-        /// Broadcasts an unrestricted Who-Is (instances 0 to 65535) and returns the first device
+        /// Broadcasts an unrestricted Who-Is (no instance limits) and returns the first device
         /// that answers within 3 seconds, or null if none answers.
         /// </summary>
         public async Task<DeviceDescription> FindDevice(IPAddress addr, CancellationToken cancellationToken)
         {
             UnconfServRequest request = new UnconfServRequest
                                         {
-                                            Request = new WhoIsRequest {LowLimit = 0, HighLimit = 65535},
+                                            Request = new WhoIsRequest(),
                                             ServiceChoice = UnconfirmedServiceChoiceEnum.WhoIs,
                                             Da = NlAddress.GlobalBroadCast(),
                                             Np = PriorityEnum.NormalMessage
@@ -88,19 +88,23 @@ namespace BACNet
                                                          };
 
             AppLayer.ServerUser.UnconfirmedServiceIndication += delegat;
+            try
+            {
+                VirtaulLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(addr.GetAddressBytes(), 0);
 
-            VirtaulLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(addr.GetAddressBytes(), 0);
+                await AppLayer.ClientUser.SendAsync(request, cancellationToken);
 
-            await AppLayer.ClientUser.SendAsync(request, cancellationToken);
+                // This wait ends at the first I-Am or after 3 seconds. WhenAny does not throw when the
+                // delay is cancelled, so cancellation is checked explicitly on the next line.
+                Task[] tasks = {tcs.Task, Task.Delay(3000, cancellationToken)};
+                await Task.WhenAny(tasks);
 
-            // This wait ends at the first I-Am or after 3 seconds. WhenAny does not throw when the
-            // delay is cancelled, so cancellation is checked explicitly on the next line.
-            Task[] tasks = {tcs.Task, Task.Delay(3000, cancellationToken)};
-            await Task.WhenAny(tasks);
-
-            cancellationToken.ThrowIfCancellationRequested();
-
-            AppLayer.ServerUser.UnconfirmedServiceIndication -= delegat;
+                cancellationToken.ThrowIfCancellationRequested();
+            }
+            finally
+            {
+                AppLayer.ServerUser.UnconfirmedServiceIndication -= delegat;
+            }
             // The device is appended without checking whether Devices already holds it, so
             // repeated lookups add duplicates.
             if (result != null)
@@ -179,19 +183,23 @@ namespace BACNet
                                                            };
 
                 AppLayer.ServerUser.UnconfirmedServiceIndication += delat;
+                try
+                {
+                    VirtaulLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(baddr.GetAddressBytes(), 0);
 
-                VirtaulLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(baddr.GetAddressBytes(), 0);
+                    await AppLayer.ClientUser.SendAsync(request, cancellationToken);
 
-                await AppLayer.ClientUser.SendAsync(request, cancellationToken);
-
-                // After the 3-second timeout the handler is removed, so late replies for this
-                // address are lost.
-                Task[] tasks = {tcs.Task, Task.Delay(3000, cancellationToken)};
-                await Task.WhenAny(tasks);
-
-                // The handler is removed before the cancellation check, so a cancelled search
-                // leaves no subscription behind.
-                AppLayer.ServerUser.UnconfirmedServiceIndication -= delat;
+                    // After the 3-second timeout the handler is removed, so late replies for this
+                    // address are lost.
+                    Task[] tasks = {tcs.Task, Task.Delay(3000, cancellationToken)};
+                    await Task.WhenAny(tasks);
+                }
+                finally
+                {
+                    // The handler is removed before the cancellation check, so a cancelled or
+                    // failed search leaves no subscription behind.
+                    AppLayer.ServerUser.UnconfirmedServiceIndication -= delat;
+                }
 
                 cancellationToken.ThrowIfCancellationRequested();
 
@@ -363,6 +371,9 @@ namespace BACNet
                     }
                     else
                     {
+                        // Unsupported properties with no type information are left out, as below.
+                        if (propType == null)
+                            continue;
                         propValue = _support.GetDefaultValue(propType.ValueType);
                     }
                     result.Add(new Property {Id = propId, Type = propValue.GetType(), Value = propValue});

@@ -7,8 +7,8 @@ using System.Linq;
 using BACNet.Application;
 using BACNet.Models;
 using BACNet.Network;
+using BACNet.Parsing;
 using BACNet.Services;
-using BACNet.VirtualLink;
 
 namespace BACNet.Stubs
 {
@@ -18,37 +18,22 @@ namespace BACNet.Stubs
         private readonly ILayer _layer;
         private readonly RemoteDeviceManagementService _rdm;
 
-        public BacnetDevice(uint instanceNumber, IDataLayer dataLayer, ILayer layer, ILogger logger)
+        public BacnetDevice(uint instanceNumber, ILayer layer, ILogger logger)
         {
             Device = new DeviceObject(instanceNumber);
             Device.AddObject(new AnalogInput(1) { PresentValue = 21.5f });
             Device.AddObject(new BinaryValue(1));
             _layer = layer;
             _rdm = new RemoteDeviceManagementService(logger, layer);
-            // The network layer does not pass up NPDUs for network 0xFFFF, so Who-Is is heard here.
-            dataLayer.Indication += (s, e) => OnDataIndication(e);
+            layer.ServerUser.UnconfirmedServiceIndication += (s, e) => OnUnconfirmedRequest(e);
             layer.ServerUser.ConfirmedServiceIndication += (s, e) => OnConfirmedRequest(e);
         }
 
-        private void OnDataIndication(DataLinkDataUnitIndication e)
+        private void OnUnconfirmedRequest(UnconfServIndication e)
         {
-            // Skips the NPDU header: version, control, destination, source and hop count.
-            var npdu = e.Data.ToArray();
-            var control = (ProtocolControlInformation.ControlByte) npdu[1];
-            if (control.HasFlag(ProtocolControlInformation.ControlByte.NetworkLayerMessage))
+            if (e.ServiceChoice != UnconfirmedServiceChoiceEnum.WhoIs)
                 return;
-            var pos = 2;
-            if (control.HasFlag(ProtocolControlInformation.ControlByte.DestinationSpecified))
-                pos += 3 + npdu[pos + 2];
-            if (control.HasFlag(ProtocolControlInformation.ControlByte.SourceSpecified))
-                pos += 3 + npdu[pos + 2];
-            if (control.HasFlag(ProtocolControlInformation.ControlByte.DestinationSpecified))
-                pos++;
-
-            var apdu = PduParser.SParse(new MemoryStream(npdu, pos, npdu.Length - pos), true) as UnconfirmedRequsetPdu;
-            var whoIs = apdu?.ServiceRequest as WhoIsRequest;
-            if (whoIs == null)
-                return;
+            var whoIs = (WhoIsRequest) new WhoIsServiceParser().Parse(new MemoryStream(((UnSpecifiedUnconfirmedServiceRequest) e.Request).Content));
             var instance = Device.ObjectIdentifier.InstanceNumber;
             if (instance < (whoIs.LowLimit ?? 0) || instance > (whoIs.HighLimit ?? uint.MaxValue))
                 return;
@@ -59,7 +44,7 @@ namespace BACNet.Stubs
                 MaxApduLengthAccepted = Device.MaxApduLengthAccepted,
                 SegmentationSupported = Device.SegmentationSupported,
                 VendorId = Device.VendorId
-            }, new Ici { DestinationAddress = new NlAddress { MacAddress = e.Source.GetBytes() }, NetworkPriority = PriorityEnum.NormalMessage });
+            }, new Ici { DestinationAddress = e.Sa, NetworkPriority = PriorityEnum.NormalMessage });
         }
 
         private void OnConfirmedRequest(ConfServIndication e)

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using BACNet.Application;
@@ -20,7 +21,7 @@ namespace BACNet.Tests
     /// </summary>
     public class Stack
     {
-        class NullLogger : ILogger
+        internal class NullLogger : ILogger
         {
             public void Write(string message) { }
             public void Write(string messageFormat, params object[] paramObjects) { }
@@ -40,7 +41,7 @@ namespace BACNet.Tests
             Container.RegisterSingleton<INetwork, NetworkLayer>();
             Container.RegisterSingleton<ILayer, Layer>();
             Container.RegisterSingleton<IBService, BACNetService>();
-            Device = new BacnetDevice(1001, Container.Resolve<IDataLayer>(), Container.Resolve<ILayer>(), Container.Resolve<ILogger>());
+            Device = new BacnetDevice(70001, Container.Resolve<ILayer>(), Container.Resolve<ILogger>());
             // The loopback subnet's broadcast address, which needs the socket's broadcast option.
             BACNetService.BroadcastAddress = IPAddress.Parse("127.255.255.255");
             VirtaulLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(BACNetService.BroadcastAddress.GetAddressBytes(), 0);
@@ -64,23 +65,33 @@ namespace BACNet.Tests
         [Fact]
         public void FindDeviceReturnsTheFirstIAmAndKeepsIt()
         {
+            // The device's number lies above 65535, which an unrestricted Who-Is reaches too.
             var device = _stack.Find();
-            Assert.Equal(1001u, device.Id.DeviceNumber);
+            Assert.Equal(70001u, device.Id.DeviceNumber);
             Assert.Equal("127.0.0.1", device.IpAddress);
             Assert.Equal((ushort) 62932, device.VendorId);
             Assert.Contains(device, _stack.Service.Devices);
+
+            // A cancelled search leaves no I-Am handler behind.
+            var serverUser = _stack.Container.Resolve<ILayer>().ServerUser;
+            var handlers = typeof(ServerUser).GetField("UnconfirmedServiceIndication", BindingFlags.NonPublic | BindingFlags.Instance);
+            var before = ((Delegate) handlers.GetValue(serverUser)).GetInvocationList().Length;
+            Assert.Throws<AggregateException>(() => _stack.Service.FindDevice(BACNetService.BroadcastAddress, new CancellationToken(true)).Wait());
+            Assert.Equal(before, ((Delegate) handlers.GetValue(serverUser)).GetInvocationList().Length);
         }
 
         [Fact]
         public void FindDevicesKeepsOnlyDevicesInTheRange()
         {
-            Assert.Equal(new uint[] { 1001 }, _stack.Service.FindDevices(1000, 1001, _ct).Result.Select(d => d.Id.DeviceNumber));
+            Assert.Equal(new uint[] { 70001 }, _stack.Service.FindDevices(70000, 70001, _ct).Result.Select(d => d.Id.DeviceNumber));
             Assert.Empty(_stack.Service.FindDevices(2000, 3000, _ct).Result);
         }
 
         [Fact]
         public void GetAllPropertiesTakesBothRevisionPaths()
         {
+            // A property the support table does not know is left out on both paths.
+            _stack.Device.Device.AssignProperty((PropertyIdEnum) 512, new UIntValue(1));
             var first = _stack.Find();
             var old = _stack.Service.GetAllProperties(first.Id, first.MacAddress, _ct).Result;
             Assert.Equal("Example Device Vendor", old.Single(p => p.Id == PropertyIdEnum.VendorName).Value);
@@ -123,8 +134,13 @@ namespace BACNet.Tests
             // The device's error ends the transaction at once, before the 2 s timeout.
             var watch = Stopwatch.StartNew();
             var e = Assert.Throws<AggregateException>(() => _stack.Service.ReadPropertyAsync(device, new ObjectIdentifier(ObjectTypeEnum.AnalogInput, 9), PropertyIdEnum.PresentValue, null, _ct).Wait());
-            Assert.StartsWith("Device error: class Object, code UnknownObject (device 1001", e.InnerException.Message);
+            Assert.StartsWith("Device error: class Object, code UnknownObject (device 70001", e.InnerException.Message);
             Assert.True(watch.ElapsedMilliseconds < 1500, watch.ElapsedMilliseconds + " ms");
+
+            // A cancel while no reply comes ends the request as aborted.
+            var silent = new DeviceDescription { Id = new GlobalDeviceId { DeviceNumber = 5 }, MacAddress = new byte[] { 127, 0, 0, 1, 0xBA, 0xC1 } };
+            var read = _stack.Service.ReadPropertyAsync(silent, ai, PropertyIdEnum.PresentValue, null, new CancellationTokenSource(200).Token);
+            Assert.Throws<AggregateException>(() => read.Wait(1000));
         }
 
         [Fact]
@@ -138,7 +154,7 @@ namespace BACNet.Tests
             var id = heard.Task.Result;
             Assert.Contains(id, server.Devices.Keys);
 
-            var deviceId = new ObjectIdentifier(ObjectTypeEnum.Device, 1001);
+            var deviceId = new ObjectIdentifier(ObjectTypeEnum.Device, 70001);
             Assert.Equal("Test Device", server.ReadProperty(id, deviceId, PropertyIdEnum.ObjectName, null, _ct).Result.GetValue());
 
             var results = server.ReadPropertyMultiple(id, new[] { new ReadAccessSpecification(deviceId, new[] { new BacNetPropertyReference(PropertyIdEnum.VendorIdentifier, null), new BacNetPropertyReference(PropertyIdEnum.Location, null) }) }, _ct).Result;

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using BACNet.Models;
@@ -59,6 +60,10 @@ namespace BACNet.Application
         public AbortIndication  Abort   { get; set; }
         public RejectIndication Reject  { get; set; }
 
+        /// <summary>
+        /// Synchronized with TimeOut, so a reply and the timer never handle the state at once.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Respond(TrackedPdu response, NDataUnitIndication nDataUnitIndication)
         {
             // Replies that arrive in Idle are ignored, including duplicates after completion.
@@ -239,19 +244,19 @@ namespace BACNet.Application
                 DataExpectingReply = true,
                 NetworkPriority = request.Np
             };
+            // Set before the send, so a reply that arrives while the send completes is not
+            // ignored in Idle.
+            State = StateEnum.AwaitConfirmation;
             await Network.SendAsync(nDataUnitRequest, _cancellationToken);
 
-            // Set only after the send completes, so a reply that arrives before that is ignored in
-            // Idle.
-            State = StateEnum.AwaitConfirmation;
-
             // Not awaited; when the delay ends, TimeOut runs. If the token is cancelled, the
-            // continuation does not run, so TimeOut does not report a cancel from this path.
-            Task.Delay(TOut, _cancellationToken).ContinueWith(asc => TimeOut(), _cancellationToken);
+            // delay ends at once and TimeOut reports the cancel.
+            Task.Delay(TOut, _cancellationToken).ContinueWith(asc => TimeOut());
         }
 
         public ConfServRequest CurrentRequest { get; set; }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void TimeOut()
         {
             // A reply already moved the state on, so a late timer does nothing.
@@ -289,7 +294,7 @@ namespace BACNet.Application
             // The resend is not awaited; any send failure goes unobserved.
             Network.SendAsync(nDataUnitRequest, _cancellationToken);
             State = StateEnum.AwaitConfirmation;
-            Task.Delay(TOut, _cancellationToken).ContinueWith(prescendanceTask => TimeOut(), _cancellationToken);
+            Task.Delay(TOut, _cancellationToken).ContinueWith(prescendanceTask => TimeOut());
         }
 
         private ConfirmedRequestPdu GetRequestPdu(ConfServRequest request)

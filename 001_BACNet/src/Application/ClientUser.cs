@@ -1,6 +1,7 @@
 #region
 
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -28,13 +29,13 @@ namespace BACNet.Application
         public INetwork Network { get; }
         public ILogger Logger { get; set; }
         public PduParser ApduParser { get; }
-        private byte _nextInvokeId;
+        private int _nextInvokeId;
 
         /// <summary>
-        /// Plain Dictionary written from the calling thread and from network and timer callbacks
-        /// with no lock.
+        /// Written from the calling thread and from network and timer callbacks, so it is a
+        /// concurrent dictionary.
         /// </summary>
-        public Dictionary<TransactionId, ClientTransaction> Transactions { get; } = new Dictionary<TransactionId, ClientTransaction>();
+        public ConcurrentDictionary<TransactionId, ClientTransaction> Transactions { get; } = new ConcurrentDictionary<TransactionId, ClientTransaction>();
 
         /// <summary>
         /// Copied into each new ClientTransaction, so changing it affects only later requests.
@@ -82,13 +83,13 @@ namespace BACNet.Application
             AsyncCallback callback = ar =>
             {
                 // Prevent trigerring this calback twice
-                if (tcs.Task.Status == TaskStatus.RanToCompletion) return;
+                if (tcs.Task.IsCompleted) return;
 
                 var asyncResult = (RequestAsyncResult)ar;
                 var clientTransaction = (ClientTransaction)asyncResult.AsyncState;
 
                 // Release ClientTransaction
-                Transactions.Remove(clientTransaction.Id);
+                Transactions.TryRemove(clientTransaction.Id, out _);
 
                 // Error responses are also carried in Confirm, so they complete the task instead
                 // of raising.
@@ -132,8 +133,9 @@ namespace BACNet.Application
 
         public byte NextInvokeId
         {
-            // Post-increment: returns the current value, then advances it with byte wrap-around.
-            get { return _nextInvokeId++; }
+            // Atomic post-increment: returns the current value, then advances it with byte
+            // wrap-around.
+            get { return (byte)(Interlocked.Increment(ref _nextInvokeId) - 1); }
         }
     }
 }

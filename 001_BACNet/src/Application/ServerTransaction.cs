@@ -46,6 +46,7 @@ namespace BACNet.Application
                     {
                         //Segmentation of messages is not yet supported
                         OnTerminated();
+                        break;
                     }
                     State = StateEnum.AwaitResponse;
                     // Carries Id so the application's response can be tied back to this
@@ -99,7 +100,8 @@ namespace BACNet.Application
                 // Set before the await, so a second response arriving during the send is not sent
                 // again.
                 State = StateEnum.Idle;
-                await Network.SendAsync(nResponse, ct);
+                try { await Network.SendAsync(nResponse, ct); }
+                catch { OnTerminated(); throw; }
             }
             OnTerminated();
         }

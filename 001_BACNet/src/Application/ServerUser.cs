@@ -31,7 +31,7 @@ namespace BACNet.Application
         public void ConfirmedRequestPduAccepted(NDataUnitIndication nDataUnitIndication, Pdu apdu)
         {
             var confirmedRequestPdu = (ConfirmedRequestPdu)apdu;
-            Logger.Write(Properties.Resources.ServiceRequestAcceptedMessageFormat, confirmedRequestPdu.ServiceChoice);
+            Logger?.Write(Properties.Resources.ServiceRequestAcceptedMessageFormat, confirmedRequestPdu.ServiceChoice);
 
             // A repeated request with the same source address and invoke id reaches the existing
             // transaction instead of creating a new one.
@@ -48,9 +48,9 @@ namespace BACNet.Application
                 // Stored after both handlers are attached, so the transaction is never reachable
                 // from the table without them.
                 Transactions[serverTransaction.Id] = serverTransaction;
-                Logger.Write(Properties.Resources.TransactionCreatedMessageFormat, transactionId);
+                Logger?.Write(Properties.Resources.TransactionCreatedMessageFormat, transactionId);
             }
-            else Logger.Write(Properties.Resources.SubmittedForProcessToTransactionMessageFormat, transactionId);
+            else Logger?.Write(Properties.Resources.SubmittedForProcessToTransactionMessageFormat, transactionId);
 
             // Submit for further processing
             serverTransaction.Request(confirmedRequestPdu, nDataUnitIndication);
@@ -69,7 +69,7 @@ namespace BACNet.Application
         {
             var unconfRequsetPdu = (UnconfirmedRequsetPdu)apdu;
             var unconfRequest    = new UnconfServIndication(nDataUnitIndication, unconfRequsetPdu);
-            Logger.Write(Properties.Resources.ApplicationUnconfServiceRequestReceivedMessageFormat, unconfRequest.ServiceChoice);
+            Logger?.Write(Properties.Resources.ApplicationUnconfServiceRequestReceivedMessageFormat, unconfRequest.ServiceChoice);
 
             OnUnconfirmedServiceIndication(unconfRequest);
         }

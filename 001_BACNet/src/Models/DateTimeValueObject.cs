@@ -12,7 +12,7 @@ namespace BACNet.Models
       {
         Value = new BDateTime()
         {
-          Date = new BDate(){Year = 2016, Month = 6, Day = 2, WeekDay = 3},
+          Date = new BDate(){Year = 2016, Month = 6, Day = 2, WeekDay = 4},
           Time = new BTime(){Hours = 12, Minutes = 9, Seconds = 35, Centiseconds = 50}
         }
       };

@@ -197,9 +197,8 @@ namespace BACNet.Models
 
         public override int GetHashCode()
         {
-            // Based on the dictionary instance, so two equal objects can give different hash
-            // codes.
-            return PropertyDict?.GetHashCode() ?? 0;
+            // Based on the dictionary's entries, so two equal objects give the same hash code.
+            return PropertyDict.EnumHash();
         }
 
         public static bool operator ==(ObjectBase left, ObjectBase right)

@@ -33,12 +33,13 @@ namespace BACNet.Network
       {
         var npdu = GetNpdu(dataLinkDataUnitIndication.Data);
 
-        // Network-layer messages are only logged, and still fall through to ProcessApduMessage.
+        // Network-layer messages are only logged; the rest goes on to ProcessApduMessage.
         if (npdu.Npci.NetworkLayerMessage)
         {
           ProcessNetworkMessage(npdu);
         }
-        ProcessApduMessage(npdu, dataLinkDataUnitIndication);
+        else
+          ProcessApduMessage(npdu, dataLinkDataUnitIndication);
       }
       catch (Exception e)
       {
@@ -57,8 +58,8 @@ namespace BACNet.Network
     private void ProcessApduMessage(NPdu npdu, DataLinkDataUnitIndication dlDuIndication)
     {
       var npci = npdu.Npci;
-      // Packets addressed to network 0xFFFF are not passed up.
-      if (npci.DestinationAddress?.Net == 0xFFFF)
+      // Packets addressed to a remote network are not passed up; global broadcasts (0xFFFF) are.
+      if (npci.DestinationAddress?.Net != null && npci.DestinationAddress.Net != 0xFFFF)
       {
         Logger?.Write(Resources.NetworkNoProcessingMessage);
         return;
@@ -99,7 +100,7 @@ namespace BACNet.Network
 
     private void ProcessNetworkMessage(NPdu npdu)
     {
-      Logger.Write(Resources.NetworkLayerPacketReceivedMessage);
+      Logger?.Write(Resources.NetworkLayerPacketReceivedMessage);
     }
 
     private NPdu GetNpdu(List<byte> request)
@@ -180,14 +181,17 @@ namespace BACNet.Network
 
 			DataLinkDataUnitRequest dlUnit;
 			// A network number of 0xFFFF goes out as a data link broadcast; any other number goes
-			// to the router learned for it; no number sends straight to the MAC.
+			// to the router learned for it, or as a broadcast while none is known; no number sends
+			// straight to the MAC.
 			if (request.DestinationAddress.Net != null)
 				if (request.DestinationAddress.Net.Value == 0xFFFF)
 					dlUnit = dataUnitFactory.GetBroadcastRequest(netMessage.GetBytes());
 				else
 				{
 					var routerMacAddress = GetNetworkRouterMacAddress(request.DestinationAddress.Net.Value);
-					dlUnit = dataUnitFactory.GetRequest(routerMacAddress, netMessage.GetBytes());
+					dlUnit = routerMacAddress == null
+						? dataUnitFactory.GetBroadcastRequest(netMessage.GetBytes())
+						: dataUnitFactory.GetRequest(routerMacAddress, netMessage.GetBytes());
 				}
 			else
 				dlUnit = dataUnitFactory.GetRequest(request.DestinationAddress.MacAddress, netMessage.GetBytes());
@@ -197,8 +201,9 @@ namespace BACNet.Network
 
     private byte[] GetNetworkRouterMacAddress(ushort netNumber)
     {
-		  // Throws KeyNotFoundException when no packet has yet come from that network.
-		  return RouterMACs[netNumber];
+		  // Null when no packet has yet come from that network.
+		  byte[] routerMac;
+		  return RouterMACs.TryGetValue(netNumber, out routerMac) ? routerMac : null;
     }
 
     private NPdu GetNpdu(NDataUnitRequest request)

@@ -143,9 +143,8 @@ namespace BACNet.Support
       foreach (ObjectTypeEnum objectType in Enum.GetValues(typeof (ObjectTypeEnum)))
       {
         // Runs for every ObjectTypeEnum member before any per-object block. The blocks below
-        // assign by key, so they replace these entries; for example EventEnrollment StatusFlags
-        // ends up Unsigned, not BacnetStatusFlags. Moving this loop below them would reverse which
-        // entry wins.
+        // assign by key, so they replace these entries. Moving this loop below them would reverse
+        // which entry wins.
         Register(r, objectType, PropertyIdEnum.ObjectIdentifier, PropertyTypeEnum.ObjectIdentifier);
         Register(r, objectType, PropertyIdEnum.ObjectType, PropertyTypeEnum.ObjectType);
         Register(r, objectType, PropertyIdEnum.ObjectName, PropertyTypeEnum.CharacterString);
@@ -278,7 +277,7 @@ namespace BACNet.Support
 
       // EventEnrollment
       r[new ObjPropKey(ObjectTypeEnum.EventEnrollment, PropertyIdEnum.StatusFlags)] 
-        = new PropertyInfo(PropertyTypeEnum.Unsigned);
+        = new PropertyInfo(PropertyTypeEnum.BacnetStatusFlags);
 
       // File
       r[new ObjPropKey(ObjectTypeEnum.File, PropertyIdEnum.FileSize)] 
@@ -466,8 +465,7 @@ namespace BACNet.Support
       switch (propType)
       {
         case PropertyTypeEnum.Boolean:
-          // The Boolean default is true, not false.
-          return true;
+          return false;
         case PropertyTypeEnum.Unsigned:
           return (uint) 0;
         case PropertyTypeEnum.Integer:

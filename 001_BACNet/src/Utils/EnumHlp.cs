@@ -13,12 +13,20 @@ namespace BACNet.Utils
 			return fst.SequenceEqual(scd);
 		}
 
+		/// <summary>
+		/// Hashes the elements in order, so sequences that EnumEqls finds equal hash alike.
+		/// </summary>
+		public static int EnumHash<T>(this IEnumerable<T> source)
+		{
+			return source?.Aggregate(17, (hash, item) => unchecked(hash * 397 ^ (item?.GetHashCode() ?? 0))) ?? 0;
+		}
+
 		public static byte[] ReadToEnd(this Stream stream)
 		{
-			// Reads from the current position to the end; requires a seekable stream, and a single
-			// Read call.
+			// Reads from the current position to the end; requires a seekable stream, and reads
+			// until the array is full or the stream ends.
 			var result = new byte[stream.Length - stream.Position];
-			stream.Read(result, 0, result.Length);
+			for (int read = 0, n; read < result.Length && (n = stream.Read(result, read, result.Length - read)) > 0; read += n) { }
 			return result;
 		}
 
