@@ -13,6 +13,9 @@ namespace Importers.Tests
         [Fact]
         public void CxrSymbolsParseChecksAndImportToTheCommandFilesCsv()
         {
+            // The CSVFile key may also start a line of the command file.
+            using (var driver = new FormDriver(typeof(omron_fins_import.MainForm), csv => "{\n\"CSVFile\": \"" + csv + "\"\n}"))
+                Assert.Equal(driver.Out, driver.Get<string>("OutFilePath"));
             using (var driver = new FormDriver(typeof(omron_fins_import.MainForm)))
             {
                 Assert.Equal(driver.Out, driver.Get<string>("OutFilePath"));
@@ -52,7 +55,7 @@ namespace Importers.Tests
             using (var driver = new FormDriver(typeof(omron_fins_import.MainForm)))
             {
                 driver.Call("ParceSymbolsTxt", FormDriver.Data("omron.txt"));
-                Assert.Equal(new[] { "Speed", "Flags[0]", "Flags[1]", "Count" }, Names(driver));
+                Assert.Equal(new[] { "Speed", "Flags[0]", "Flags[1]", "Count", "Spare" }, Names(driver));
                 var row = driver.Get<DataGridView>("MainDGV").Rows[2];
                 Assert.Equal(new object[] { "BOOL", "Word", "Holding Bit Area (HR)", "21" }, new[] { row.Cells[2].Value, row.Cells[3].Value, row.Cells[4].Value, row.Cells[5].Value });
             }

@@ -48,7 +48,7 @@ namespace mitsubishi_slmp_import
                     if (l.Contains("\"CSVFile\""))
                     {
                         int pos = l.IndexOf("\"CSVFile\"");
-                        if (pos > 0)
+                        if (pos >= 0)
                         {
                             // pos + 9 skips the nine characters of "CSVFile" together with its
                             // quotes.

@@ -50,7 +50,7 @@ namespace omron_fins_import
           if (s.Contains("\"CSVFile\""))
           {
             int i = s.IndexOf("\"CSVFile\"");
-            if (i > 0)
+            if (i >= 0)
             {
               // The 9 is the length of "\"CSVFile\"". The value is the next quoted string after
               // the key.
@@ -125,7 +125,7 @@ namespace omron_fins_import
           }
           else
           {
-            s = s.Trim('\t');
+            s = s.TrimStart('\t');
             if (s.Length == 0)
             {
               break;
