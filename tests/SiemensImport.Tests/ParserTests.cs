@@ -62,7 +62,7 @@ namespace SiemensImport.Tests
         {
             int line = 0;
             var fb = new SiemensFunctionBlock(Reader(
-                "VAR_TEMP\n t0 : Int;\nEND_VAR\nVAR_INPUT\n Start : Bool;\nEND_VAR\nVAR_OUTPUT\n Flow : Real;\nEND_VAR\n" +
+                "VAR_TEMP\n t0 : Int;\nEND_VAR\nVAR_INPUT\n Start : Bool;\n   \nEND_VAR\nVAR_OUTPUT\n Flow : Real;\nEND_VAR\n" +
                 "VAR_TEMP\n tmp : Int;\nEND_VAR\nVAR\n State : Int;\nEND_VAR\nBEGIN\nEND_FUNCTION_BLOCK\n"),
                 ref line, "FUNCTION_BLOCK \"Pump\"");
 
@@ -109,6 +109,8 @@ namespace SiemensImport.Tests
             Assert.True(CommonFunc.CalcNextFreeAddress("DInt", ref bytes, ref bits));
             Assert.Equal(12, bytes);
             Assert.False(CommonFunc.CalcNextFreeAddress("Unknown", ref bytes, ref bits));
+            Assert.False(CommonFunc.CalcNextFreeAddress("Array[1..4] of \"Motor\"", ref bytes, ref bits));
+            Assert.Equal(12, bytes);
 
             int count = 0, first = 0;
             string type = "";

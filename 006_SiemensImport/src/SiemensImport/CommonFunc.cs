@@ -99,9 +99,9 @@ namespace SiemensImport
                     TotalNumBit = 0;
                     int iCount = CalcLenType(DataType1);
                               
-                    // Element types of size 0, such as nested arrays or struct, are rejected. An
-                    // unknown element type of size -1 is not caught here.
-                    if (iCount == 0)
+                    // Element types of size 0, such as nested arrays or struct, are rejected, and so
+                    // is an unknown element type of size -1.
+                    if (iCount <= 0)
                         return false;
 
                     TotalNumByte += Count * iCount;                  

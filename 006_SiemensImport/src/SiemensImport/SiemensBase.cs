@@ -40,14 +40,14 @@ namespace SiemensImport
             {
                 str = sr.ReadLine();
                 ++TotalNumLine;
-                // Blank lines are skipped. The end of the stream is treated the same as the
-                // terminator.
+                // Blank lines, also those of spaces only, are skipped. The end of the stream is
+                // treated the same as the terminator.
                 if ((str == null) || (str == StopString))
                 {
                     Stop = true;
                     return "";
                 }
-            } while (str == string.Empty);
+            } while (str.Trim(' ') == string.Empty);
 
             str = str.Trim(' ');
 
@@ -61,8 +61,9 @@ namespace SiemensImport
                     CanByUse = false;
                     do
                     {
-                        // These skipped lines are not added to TotalNumLine.
+                        // These skipped lines are counted in TotalNumLine too.
                         str = sr.ReadLine();
+                        ++TotalNumLine;
                     } while ((str != null) && (str != StopString));
                     Stop = true;
                     return "";
