@@ -101,6 +101,12 @@ namespace Importers.Tests
             {
                 WaitForTree(driver);
                 Assert.Equal("\"loopback test bench\"", driver.Get<System.Collections.Generic.Dictionary<string, string>>("WalkResult")["1.3.6.1.2.1.1.6.0"]);
+
+                // Without a configuration the table goes to mpsimport.csv in the working directory.
+                driver.Form.GetType().GetField("Config", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(driver.Form, null);
+                driver.Click("ImportRB_Click");
+                Assert.Equal("Name;DataType;Access;OID", File.ReadAllText("mpsimport.csv", System.Text.Encoding.Unicode).Trim());
+                File.Delete("mpsimport.csv");
             }
         }
 

@@ -1671,6 +1671,7 @@ namespace snmp_import
                 catch (Exception e)
                 {
                     MessageBox.Show(e.Message, Properties.Resources.WalkRunError, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    OnWalkEnded();
                 }
             }
             else
@@ -1774,9 +1775,10 @@ namespace snmp_import
 
         /// <summary>
         /// Reached from the end of both output streams, from the watchdog and from the stop
-        /// button. The lock and the null check let only the first caller finish the walk. Invoke
-        /// throws InvalidOperationException when the form's handle no longer exists, e.g. while
-        /// closing, and that case is ignored.
+        /// button. The lock and the null check let only the first caller finish the walk. The UI
+        /// part is posted with BeginInvoke, so a stream thread holding the lock never waits for the
+        /// UI thread. BeginInvoke throws InvalidOperationException when the form's handle no longer
+        /// exists, e.g. while closing, and that case is ignored.
         /// </summary>
         void OnWalkEnded()
         {
@@ -1791,7 +1793,7 @@ namespace snmp_import
                     WalkInProgress = false;
                     try
                     {
-                        Invoke(new MethodInvoker(
+                        BeginInvoke(new MethodInvoker(
                                            () =>
                                            {
                                                SetTooltipsInTree(MainTree.Nodes);
@@ -1950,13 +1952,13 @@ namespace snmp_import
         }
 
         /// <summary>
-        /// Writes the tag table as UTF-16 to the file named in the configuration, then closes the
-        /// form.
+        /// Writes the tag table as UTF-16 to the file named in the configuration, or to
+        /// "mpsimport.csv" in the working directory without one, then closes the form.
         /// </summary>
         void ImportRB_Click(object sender, EventArgs e)
         {
             string tags = GetTagsTable();
-            using (FileStream fstream = File.Open(Config.Command.Parameters.CSVFile, FileMode.Create))
+            using (FileStream fstream = File.Open(Config?.Command?.Parameters?.CSVFile ?? "mpsimport.csv", FileMode.Create))
             {
                 var sw = new StreamWriter(fstream, Encoding.Unicode);
                 sw.Write(tags);
@@ -2153,6 +2155,9 @@ namespace snmp_import
                 catch (Exception e)
                 {
                     MessageBox.Show(e.Message, Properties.Resources.GetRunError, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    // Ends this portion and, as a timeout does, the read loop.
+                    TimeoutGet = true;
+                    OnSnmpGetEnded();
                 }
             }
             else

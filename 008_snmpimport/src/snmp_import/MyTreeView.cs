@@ -60,6 +60,7 @@ namespace snmp_import
             Graphics g = Graphics.FromImage(CheckBoxImage);
             PaintControl(g, CheckerBox);
             g.Dispose();
+            CheckerBox.Dispose();
             return CheckBoxImage;
         }
 
@@ -79,8 +80,9 @@ namespace snmp_import
         protected override void OnHandleCreated(EventArgs e)
         {
             base.OnHandleCreated(e);
-            // Kept for the control's lifetime and used in WndProc to draw over the already painted
-            // tree.
+            // Kept until the handle is created again and used in WndProc to draw over the already
+            // painted tree.
+            mGraphics?.Dispose();
             mGraphics = this.CreateGraphics();
         }
 
