@@ -35,6 +35,13 @@ namespace BacnetImport.Tests
             a.Check = false;
             unsupported.Check = false;
             Assert.Equal(false, root.Check);
+
+            // A clone's children report to the clone, not to the original.
+            root.Check = true;
+            var copy = (BacnetTag) root.Clone();
+            copy.Child[0].Check = false;
+            Assert.Null(copy.Check);
+            Assert.Equal(true, root.Check);
         }
 
         [Fact]

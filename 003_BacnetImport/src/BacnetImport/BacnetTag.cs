@@ -238,6 +238,7 @@ namespace BacnetImport
             else result = new BacnetTag(Name, FullName, Object, Number, Property, DataType, RWValue, Description, CurrentValue, Check, ref Parent);
             foreach(var child in Child) {
                 var addChild = (BacnetTag)child.Clone();
+                addChild.Parent = result;
                 result.Child.Add(addChild);
             }
             return result;

@@ -61,16 +61,19 @@ namespace BacnetImport
         /// </summary>
         async Task ClickAsync()
         {
+            // This read's own device and token, so a click on another device does not redirect it.
+            var device = Device;
+            var stopToken = StopToken;
             await Task.Run(() =>
             {
                 // Every read targets the device object whose instance number equals the device
                 // number from I-Am.
-                var objectIdentifier = new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, Device.DeviceId);
+                var objectIdentifier = new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, device.DeviceId);
                 var prop = new List<DeviceProperties>();
                 foreach (BacnetPropertyIds type in Types)
                 {
                     //Если нажат стоп
-                    if (StopToken != null && StopToken.IsCancellationRequested)
+                    if (stopToken != null && stopToken.IsCancellationRequested)
                     {
                         Logger.SendMessage("Aborted", TypeMessage.Info, true);
                         return;
@@ -81,7 +84,7 @@ namespace BacnetImport
                     Task<IList<BacnetValue>> rrp;
                     try
                     {
-                        rrp = Device.Client.ReadPropertyAsync(Device.Address, objectIdentifier, type);
+                        rrp = device.Client.ReadPropertyAsync(device.Address, objectIdentifier, type);
                         // A blocking wait is acceptable here only because this body runs inside
                         // Task.Run; on the UI thread it could deadlock.
                         rrp.Wait();
@@ -99,8 +102,8 @@ namespace BacnetImport
                 // nothing is read again on the next click.
                 if (prop.Count > 0)
                 {
-                    Device.PropertyIsGet = true;
-                    Device.AddProperties(prop);
+                    device.PropertyIsGet = true;
+                    device.AddProperties(prop);
                 }
             });
         }
@@ -190,6 +193,8 @@ namespace BacnetImport
         //Поиск по диапазону
         Task SearchAsync(int From = -1, int To = -1, string IpAddrSt = "")
         {
+            // This search's own token, so a search started after a stop does not revive it.
+            var stopToken = StopToken;
             return Task.Run(() =>
             {
                 // RouterAddress is expected as "ip:port". Without a colon the port stays 47808; a
@@ -220,12 +225,12 @@ namespace BacnetImport
                     try
                     {
                         //Если нажат стоп
-                        if (StopToken != null && StopToken.IsCancellationRequested)
+                        if (stopToken != null && stopToken.IsCancellationRequested)
                         {
                             Logger.SendMessage("Aborted", TypeMessage.Info, true);
                             // Devices already found are discarded on stop, so the grid built
-                            // afterwards stays empty.
-                            ListDevices.Clear();
+                            // afterwards stays empty; a newer search's devices are kept.
+                            if (stopToken == StopToken) ListDevices.Clear();
                             return;
                         }
 
@@ -253,6 +258,10 @@ namespace BacnetImport
                         // is lost.
                         Thread.Sleep(Timeout);
                         bnet.OnIam -= new BacnetClient.IamHandler(OnIAm);
+                        // A client that found no device is released here; the others go with
+                        // their devices.
+                        lock (ListDevices)
+                            if (!ListDevices.Exists(d => d.Client == bnet)) bnet.Dispose();
                     }
                     catch (Exception ex)
                     {

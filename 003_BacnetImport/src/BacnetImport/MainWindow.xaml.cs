@@ -116,7 +116,7 @@ namespace BacnetImport
         sb.AppendLine("Name;DataType;Access;ObjectType;ObjectNumber;PropertyType;Comment");
 
         // FileMode.Create truncates any existing import file. If the folder does not exist, the
-        // error is caught below and only logged, and the window still closes.
+        // error is caught below, shown, and the window stays open with its tags.
         using (FileStream CsvFile = File.Open(OutFilePath, FileMode.Create))
         {
           using (StreamWriter sw = new StreamWriter(CsvFile, Encoding.Unicode))
@@ -130,9 +130,10 @@ namespace BacnetImport
       catch (Exception err)
       {
         Logger.SendMessage("Error import " + err.Message, TypeMessage.Error, false);
+        MessageBox.Show(err.Message, Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
+        return;
       }
-      // The window closes and the shared static Arr1 is cleared whether or not the file was
-      // written.
+      // Once the file is written, the window closes and the shared static Arr1 is cleared.
       Close();
       Arr1.Clear();
       return;
@@ -494,6 +495,10 @@ namespace BacnetImport
 
     private Task ReadDeviceTagsAsync()
     {
+      // The checks and values live on the list behind the shown tree, which after a filter holds
+      // clones of Arr1. The token is this read's own, so a later read does not replace it.
+      List<BacnetTag> Tags = (_tree.Model as RegistryModel)?.Arr1 ?? Arr1;
+      CancellationTokenSource stopToken = StopToken;
       return Task.Run(() =>
       {
         try
@@ -502,7 +507,7 @@ namespace BacnetImport
 
           // StateRead++ gives a new pass number each time, so GetCheckedTags does not skip nodes
           // already marked by an earlier pass. This runs on a pool thread, not the UI thread.
-          GetCheckedTags(ref Arr1, StateRead++, ref CheckedTags);
+          GetCheckedTags(ref Tags, StateRead++, ref CheckedTags);
 
           // When nothing is checked, no device search is started.
           if (CheckedTags.Count == 0) return;
@@ -518,7 +523,7 @@ namespace BacnetImport
 
           foreach (BacnetTag tag in CheckedTags)
           {
-            if (StopToken != null && StopToken.IsCancellationRequested)
+            if (stopToken != null && stopToken.IsCancellationRequested)
             {
               Logger.SendMessage("Aborted", TypeMessage.Info, true);
               return;
@@ -589,6 +594,8 @@ namespace BacnetImport
 
     private Task<List<BacnetTag>> GetDeviceTagsAsync()
     {
+      // The token is this read's own, so a later read does not replace it.
+      CancellationTokenSource stopToken = StopToken;
       return Task.Run(() =>
       {
         if (Device == null)
@@ -663,7 +670,7 @@ namespace BacnetImport
               // four reads, indexes 0 to 3.
               for (uint i = 0; i < c; i++)
               {
-                if (StopToken != null && StopToken.IsCancellationRequested)
+                if (stopToken != null && stopToken.IsCancellationRequested)
                 {
                   Logger.SendMessage("Aborted", TypeMessage.Info, true);
                   return null;
@@ -727,7 +734,7 @@ namespace BacnetImport
         {
           try
           {
-            if (StopToken != null && StopToken.IsCancellationRequested)
+            if (stopToken != null && stopToken.IsCancellationRequested)
             {
               Logger.SendMessage("Aborted", TypeMessage.Info, true);
               return null;
@@ -832,10 +839,6 @@ namespace BacnetImport
 
       Logger.SendMessage("Start reading from device", TypeMessage.Info, true);
 
-      // Arr1 is cleared before the read starts. If the read fails or is stopped, the tree still
-      // shows the old model, while Arr1 is left empty.
-      Arr1.Clear();
-
       StopToken = new CancellationTokenSource();
 
       InitFilterSettings();
@@ -846,6 +849,9 @@ namespace BacnetImport
 
       if (ResTags == null) { return; }
 
+      // Arr1 is cleared only after a read that succeeded. If the read fails or is stopped, the
+      // tree and Arr1 keep the old model.
+      Arr1.Clear();
       foreach (BacnetTag Tag in ResTags)
       {
         Arr1.Add(Tag);
@@ -1438,7 +1444,7 @@ namespace BacnetImport
     {
       // myFile is null if opening the log failed in Window_Loaded. Messages can also come from
       // worker threads and still set the bound status text.
-      myFile.Flush();
+      myFile?.Flush();
       if (ToStatus) this.WindowComponents.StatusValue = Message;
       switch (Type)
       {
@@ -1458,8 +1464,8 @@ namespace BacnetImport
     private void Window_Closed(object sender, EventArgs e)
     {
       Logger.OnMessage -= new Logger.Message(Message);
-      myFile.Flush();
-      myFile.Close();
+      myFile?.Flush();
+      myFile?.Close();
       Trace.Listeners.Clear();
     }
 
