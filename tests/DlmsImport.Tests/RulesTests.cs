@@ -40,6 +40,14 @@ namespace DlmsImport.Tests
             t2.Check = false;
             Assert.Null(group.Check);
             Assert.Null(root.Check);
+
+            // A clone keeps the access, and its children report to the clone.
+            t1.RW = true;
+            var copy = (DlmsTag) group.Clone();
+            Assert.Equal(true, copy.Child[0].RW);
+            copy.Child[1].Check = true;
+            Assert.Equal(true, copy.Check);
+            Assert.Null(group.Check);
         }
 
         [Fact]

@@ -347,6 +347,7 @@ namespace DlmsImport
         {
             _Check = false;
             Name = NameIn;
+            Comment = CommentIn;
             Parent = ParentIn;
             IsStruct = true;
             Enable = true;
@@ -385,8 +386,8 @@ namespace DlmsImport
         /// <summary>
         /// The constructor is chosen by the node's shape: a root, a struct node with no DataType,
         /// or a full tag. The full constructor runs again, so Enable and the normalized fields are
-        /// worked out anew. The clone shares this node's Parent. Each cloned child keeps a Parent
-        /// reference to the node it was copied from, not to the clone.
+        /// worked out anew, and the access (RW) is copied. The clone shares this node's Parent, and
+        /// each cloned child has the clone as its Parent.
         /// </summary>
         public object Clone()
         {
@@ -402,11 +403,13 @@ namespace DlmsImport
             else
             {
                 clone = new DlmsTag(Name, FullName, OBIS, DataType, DlmsType, Scale, Unit, AttributeIndex, CaptureObjectOBIS, Comment, CurrentValue, Check, ref Parent);
+                clone.RW = RW;
             }
 
             foreach (var child in Child)
             {
                 var cloneChild = (DlmsTag)child.Clone();
+                cloneChild.Parent = clone;
                 clone.Child.Add(cloneChild);
             }
             return clone;

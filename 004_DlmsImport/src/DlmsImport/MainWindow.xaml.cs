@@ -446,7 +446,7 @@ namespace DlmsImport
                         while (l != null)
                         {
                             l = r.ReadLine();
-                            ExtendetCodes.Add(l);
+                            if (l != null) ExtendetCodes.Add(l);
                         }
                     }
                 }
@@ -557,7 +557,7 @@ namespace DlmsImport
                             GXDLMSRegister register = (GXDLMSRegister)val;
                             sDlmsType = "Register (IC:3)";
                             sDataType = ConvertDataType(val.GetDataType(2), register.Scaler);
-                            Scale = register.Scaler.ToString();
+                            Scale = register.Scaler.ToString(CultureInfo.InvariantCulture);
                             Unit = register.Unit.ToString();
                             AddElementToTable(FullName, ref ListTags, OBISI.Name, sDataType, sDlmsType, Scale, Unit, "2", "", FullDescript);
                         }
@@ -565,7 +565,7 @@ namespace DlmsImport
                         {
                             GXDLMSExtendedRegister ExtReg = (GXDLMSExtendedRegister)val;
                             sDlmsType = "ExtendedRegister (IC:4)";
-                            Scale = ExtReg.Scaler.ToString();
+                            Scale = ExtReg.Scaler.ToString(CultureInfo.InvariantCulture);
                             Unit = ExtReg.Unit.ToString();
                             sDataType = ConvertDataType(val.GetDataType(2), ExtReg.Scaler);
                             // An extended register yields two tags from one object: the value
@@ -577,7 +577,7 @@ namespace DlmsImport
                         {
                             GXDLMSDemandRegister DemReg = (GXDLMSDemandRegister)val;
                             sDlmsType = "DemandRegister (IC:5)";
-                            Scale = DemReg.Scaler.ToString();
+                            Scale = DemReg.Scaler.ToString(CultureInfo.InvariantCulture);
                             Unit = DemReg.Unit.ToString();
                             sDataType = ConvertDataType(val.GetDataType(2), DemReg.Scaler);
                             // A demand register yields one tag per attribute 2, 3, 5, 6, 7, 8 and
@@ -701,7 +701,7 @@ namespace DlmsImport
                             reader.Disconnect();
                         }
                         System.Threading.Thread.Sleep(WaitTime * 2);
-                        media.Close();
+                        media?.Close();
                     }
                 }
                 return items;
@@ -817,7 +817,7 @@ namespace DlmsImport
                             reader.Disconnect();
                         }
                         System.Threading.Thread.Sleep(WaitTime * 2);
-                        media.Close();
+                        media?.Close();
                     }
                 }
             });
@@ -1191,7 +1191,7 @@ namespace DlmsImport
             // The 1e-10 tolerance stops a scale stored as 1.0000000000001 from counting as
             // different from 1.
             double eps = 0.0000000001;
-            if (ANS.IndexOf("int") > 0 && Math.Abs(Scale - 1) > eps)
+            if (ANS.IndexOf("int") >= 0 && Math.Abs(Scale - 1) > eps)
                 return "double";
             return ANS;
         }
@@ -1273,8 +1273,16 @@ namespace DlmsImport
                 }
                 else if (extension.ToLower() == ".xml")
                 {
-                    GXDLMSObjectCollection val = GXDLMSObjectCollection.Load(dialog1.FileName);
-                    AddToTable(val);
+                    try
+                    {
+                        GXDLMSObjectCollection val = GXDLMSObjectCollection.Load(dialog1.FileName);
+                        AddToTable(val);
+                    }
+                    catch (Exception ex)
+                    {
+                        System.Windows.MessageBox.Show(ex.Message, Properties.Resources.Error, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                        return;
+                    }
                 }
                 else
                 {
