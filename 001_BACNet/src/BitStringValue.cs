@@ -27,12 +27,12 @@ namespace BACNet
 		public BitStringValue(byte[] content)
 		{
 			var firstbyte = content[0];
-			var usefullBits = new BitArray(content.Skip(1).ToArray());
+			var usefulBits = new BitArray(content.Skip(1).ToArray());
 			var len = (content.Length - 1)*8 - firstbyte;
 			Value = new BitArray(len);
 			for (var i = 0; i < len; i++) {
 				// Bits are packed most significant first, so bit i is bit 7 - i % 8 of its byte.
-				Value[i] = usefullBits[i / 8 * 8 + 7 - i % 8];
+				Value[i] = usefulBits[i / 8 * 8 + 7 - i % 8];
 			}
 		}
 

@@ -10,14 +10,14 @@ namespace BACNet
 	{
 		public override PduTypeEnum PduType => PduTypeEnum.ComplexAck;
 
-        public ConfirmedServiceAck SerivceAck { get; set; }
+        public ConfirmedServiceAck ServiceAck { get; set; }
 
 		public override List<byte> GetBytes()
 		{
 			var bytes = base.GetBytes();
-			// SerivceAck must be set before encoding; a null value is only tolerated by Equals and
+			// ServiceAck must be set before encoding; a null value is only tolerated by Equals and
 			// GetHashCode.
-			bytes.AddRange(SerivceAck.GetBytes());
+			bytes.AddRange(ServiceAck.GetBytes());
 		    return bytes;
 		}
 
@@ -41,14 +41,14 @@ namespace BACNet
         /// </summary>
         protected bool Equals(ComplexAck other)
         {
-            return base.Equals(other) && Equals(SerivceAck, other.SerivceAck);
+            return base.Equals(other) && Equals(ServiceAck, other.ServiceAck);
         }
 
         public override int GetHashCode()
         {
             unchecked
             {
-                return (base.GetHashCode()*397) ^ (SerivceAck?.GetHashCode() ?? 0);
+                return (base.GetHashCode()*397) ^ (ServiceAck?.GetHashCode() ?? 0);
             }
         }
     }

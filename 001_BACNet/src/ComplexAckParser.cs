@@ -14,7 +14,7 @@ namespace BACNet
             var result = this.GetComplexAck(header, stream);
 
             // Without deepParse the body always goes to the default parser, whatever the service.
-            result.SerivceAck = deepParse
+            result.ServiceAck = deepParse
                                     ? ParseServiceAck(result.ServiceChoice, stream)
                                     : _defaultAckParser.Parse(stream);
             return result;

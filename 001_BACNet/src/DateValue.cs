@@ -26,7 +26,7 @@ namespace BACNet
         /// Compact form in the order weekday digit, two-digit day, two-digit month, then year, with
         /// '*' for each unspecified character.
         /// </summary>
-        public string ToString1()
+        public string ToCompactString()
         {
             if (WeekDay == null && Year == null && Month == null && Day == null && WeekDay == null)
                 return "*********";

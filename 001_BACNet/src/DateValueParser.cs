@@ -19,11 +19,11 @@ namespace BACNet
             var day = appTag.Content[2];
             var weekday = appTag.Content[3];
 
-            var dateTimeValue = new DateValue(ToNill(year)+1900, ToNill(month), ToNill(day), ToNill(weekday));
+            var dateTimeValue = new DateValue(ToNullable(year)+1900, ToNullable(month), ToNullable(day), ToNullable(weekday));
             return dateTimeValue;
         }
 
-        public int? ToNill(int val)
+        public int? ToNullable(int val)
         {
             return val == 0xff ? null : (int?)val;
         }

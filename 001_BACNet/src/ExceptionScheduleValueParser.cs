@@ -60,8 +60,8 @@ namespace BACNet
 
 							// The year octet counts from 1900 and 255 marks an unspecified field,
 							// so 124 becomes 2024 and 255 stays unset.
-							DateValue dat = new DateValue(ToNill(year) + 1900, ToNill(month), ToNill(day), ToNill(dayOfWeek));
-							string val = dat.Value.ToString1();
+							DateValue dat = new DateValue(ToNullable(year) + 1900, ToNullable(month), ToNullable(day), ToNullable(dayOfWeek));
+							string val = dat.Value.ToCompactString();
 
 							calData = type + val + ",";
 
@@ -73,8 +73,8 @@ namespace BACNet
 							day = tag_1.Content[2];
 							dayOfWeek = tag_1.Content[3];
 
-							dat = new DateValue(ToNill(year) + 1900, ToNill(month), ToNill(day), ToNill(dayOfWeek));
-							val = dat.Value.ToString1();
+							dat = new DateValue(ToNullable(year) + 1900, ToNullable(month), ToNullable(day), ToNullable(dayOfWeek));
+							val = dat.Value.ToCompactString();
 
 							calData += val + ",";
 						}
@@ -96,8 +96,8 @@ namespace BACNet
 								int day = tag_1.Content[2];
 								int dayOfWeek = tag_1.Content[3];
 
-								DateValue dat = new DateValue(ToNill(year) + 1900, ToNill(month), ToNill(day), ToNill(dayOfWeek));
-								string val = dat.Value.ToString1();
+								DateValue dat = new DateValue(ToNullable(year) + 1900, ToNullable(month), ToNullable(day), ToNullable(dayOfWeek));
+								string val = dat.Value.ToCompactString();
 
 								calData = type + val + ",";
 
@@ -177,7 +177,7 @@ namespace BACNet
 					AppTag timeTag = (AppTag)subTag2.SubTags[subi];
 
 					TimeValue strLabel = TimeParser.GetTimePropertyValue(timeTag);
-					value += strLabel.Value.ToString1() + ",";
+					value += strLabel.Value.ToCompactString() + ",";
 
 					AppTag subTag2Sub = (AppTag)subTag2.SubTags[subi + 1];
 
@@ -306,7 +306,7 @@ namespace BACNet
 					{
 						{
 							DateValue number = DateParser.GetDatePropertyValue(subTag2Sub);
-							string valToS = number.Value.ToString1();
+							string valToS = number.Value.ToCompactString();
 
 							string LabelInfo = ((uint)subTag2Sub.TagType).ToString();
 							string lenInfo = valToS.Length.ToString();
@@ -317,7 +317,7 @@ namespace BACNet
 					{
 						{
 							TimeValue number = TimeParser.GetTimePropertyValue(subTag2Sub);
-							string valToS = number.Value.ToString1();
+							string valToS = number.Value.ToCompactString();
 
 							string LabelInfo = ((uint)subTag2Sub.TagType).ToString();
 							string lenInfo = valToS.Length.ToString();
@@ -367,7 +367,7 @@ namespace BACNet
 		}
 
 
-		public int? ToNill(int val)
+		public int? ToNullable(int val)
 		{
 			// 255 is the unspecified marker in a date octet and is turned into null; any other
 			// value is passed on.

@@ -44,12 +44,12 @@ namespace BACNet
                 tags.Remove(tag);
             }
 
-            result.ListOfPropertyReferences = GetPropertReferences(propReferences);
+            result.ListOfPropertyReferences = GetPropertyReferences(propReferences);
 
             return result;
         }
 
-        private List<BacNetPropertyReference> GetPropertReferences(List<List<Tag>> propRefTags)
+        private List<BacNetPropertyReference> GetPropertyReferences(List<List<Tag>> propRefTags)
         {
             return propRefTags.Select(GetPropertyReference).ToList();
         }

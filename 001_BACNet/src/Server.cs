@@ -30,7 +30,7 @@ namespace BACNet
             {typeof(ReadPropertyMultipleAck), new ReadPropertyMultipleAckParser()}
         };
 
-        private Dictionary<Type, UnconfirmedRequestParserBase> _uServiceAckParsers = new Dictionary
+        private Dictionary<Type, UnconfirmedRequestParserBase> _unconfirmedRequestParsers = new Dictionary
             <Type, UnconfirmedRequestParserBase>
         {
             {typeof(WhoIsRequest), new WhoIsServiceParser()},
@@ -173,7 +173,7 @@ namespace BACNet
         {
             if (request.Specified)
                 return (T) request;
-            var parser = _uServiceAckParsers[typeof(T)];
+            var parser = _unconfirmedRequestParsers[typeof(T)];
             var un = (UnSpecifiedUnconfirmedServiceRequest)request;
             var memStream = new MemoryStream(un.Content);
             return (T)parser.Parse(memStream);

@@ -20,7 +20,7 @@ namespace BACNet
         /// Compact text form with two characters per field and "**" for an unspecified one, e.g.
         /// 13, 5, null, 0 gives "1305**00".
         /// </summary>
-        public string ToString1()
+        public string ToCompactString()
         {
             if (Hours == null && Minutes == null && Seconds == null && Centiseconds == null) return "********";
             return $"{Hours?.ToString("00") ?? "**"}{Minutes?.ToString("00") ?? "**"}{Seconds?.ToString("00") ?? "**"}{Centiseconds?.ToString("00") ?? "**"}";

@@ -19,11 +19,11 @@ namespace BACNet
             var second = appTag.Content[2];
             var hundredth = appTag.Content[3];
 
-            var timeValue = new TimeValue(ToNill(hour), ToNill(minute), ToNill(second), ToNill(hundredth));
+            var timeValue = new TimeValue(ToNullable(hour), ToNullable(minute), ToNullable(second), ToNullable(hundredth));
             return timeValue;
         }
 
-        public int? ToNill(int val)
+        public int? ToNullable(int val)
         {
             return val == 0xff ? null : (int?)val;
         }

@@ -6,14 +6,14 @@ namespace BACNet
     /// <summary>
     /// An unconfirmed request: header, then the service choice byte, then the service's own bytes.
     /// </summary>
-    public class UnconfirmedRequsetPdu : Pdu
+    public class UnconfirmedRequestPdu : Pdu
     {
         public override PduTypeEnum PduType => PduTypeEnum.UnconfirmedRequest;
 
         public UnconfirmedServiceChoiceEnum ServiceChoice { get; set; }
         public UnConfirmedServiceRequest ServiceRequest { get; set; }
 
-        protected bool Equals(UnconfirmedRequsetPdu other)
+        protected bool Equals(UnconfirmedRequestPdu other)
         {
             return base.Equals(other) && ServiceChoice == other.ServiceChoice && Equals(ServiceRequest, other.ServiceRequest);
         }
@@ -23,7 +23,7 @@ namespace BACNet
             if (obj is null) return false;
             if (ReferenceEquals(this, obj)) return true;
             if (obj.GetType() != GetType()) return false;
-            return Equals((UnconfirmedRequsetPdu) obj);
+            return Equals((UnconfirmedRequestPdu) obj);
         }
 
         public override int GetHashCode()

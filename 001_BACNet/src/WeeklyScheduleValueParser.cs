@@ -44,7 +44,7 @@ namespace BACNet
 					TimeValue strLabel = TimeParser.GetTimePropertyValue(subTag1);
 					// Every event is written as time, type code, text length, text; for example 25
 					// as an unsigned integer gives "<time>,2,2,25" when the type code is 2.
-					value += strLabel.Value.ToString1() + ",";
+					value += strLabel.Value.ToCompactString() + ",";
 
 					if (subTag2.TagType == AppTag.TypeEnum.Boolean)
 					{
@@ -185,7 +185,7 @@ namespace BACNet
 					{
 						{
 							DateValue number = DateParser.GetDatePropertyValue(subTag2);
-							string valToS = number.Value.ToString1();
+							string valToS = number.Value.ToCompactString();
 							string LabelInfo = ((uint)subTag2.TagType).ToString();
 							string lenInfo = valToS.Length.ToString();
 							value += LabelInfo + "," + lenInfo + "," + valToS;
@@ -195,7 +195,7 @@ namespace BACNet
 					{
 						{
 							TimeValue number = TimeParser.GetTimePropertyValue(subTag2);
-							string valToS = number.Value.ToString1();
+							string valToS = number.Value.ToCompactString();
 							string LabelInfo = ((uint)subTag2.TagType).ToString();
 							string lenInfo = valToS.Length.ToString();
 							value += LabelInfo + "," + lenInfo + "," + valToS;

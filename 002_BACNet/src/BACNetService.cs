@@ -25,7 +25,7 @@ namespace BACNet
     public class BACNetService : IBService
     {
         private readonly SupportInformation _support = new SupportInformation();
-        private Dictionary<Type, UnconfirmedRequestParserBase> _uServiceAckParsers = new Dictionary<Type, UnconfirmedRequestParserBase>()
+        private Dictionary<Type, UnconfirmedRequestParserBase> _unconfirmedRequestParsers = new Dictionary<Type, UnconfirmedRequestParserBase>()
                                                                                      {
                                                                                          {typeof (WhoIsRequest), new WhoIsServiceParser()},
                                                                                          {typeof (IAmRequest), new IAmServiceParser()}
@@ -90,7 +90,7 @@ namespace BACNet
             AppLayer.ServerUser.UnconfirmedServiceIndication += delegat;
             try
             {
-                VirtaulLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(addr.GetAddressBytes(), 0);
+                VirtualLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(addr.GetAddressBytes(), 0);
 
                 await AppLayer.ClientUser.SendAsync(request, cancellationToken);
 
@@ -185,7 +185,7 @@ namespace BACNet
                 AppLayer.ServerUser.UnconfirmedServiceIndication += delat;
                 try
                 {
-                    VirtaulLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(baddr.GetAddressBytes(), 0);
+                    VirtualLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(baddr.GetAddressBytes(), 0);
 
                     await AppLayer.ClientUser.SendAsync(request, cancellationToken);
 
@@ -286,14 +286,14 @@ namespace BACNet
         /// <summary>
         /// Returns the request unchanged if it was already decoded. Otherwise it parses the raw
         /// content with the parser registered for T, and a T without an entry in
-        /// _uServiceAckParsers throws KeyNotFoundException.
+        /// _unconfirmedRequestParsers throws KeyNotFoundException.
         /// </summary>
         public T GetUServiceRequest<T>(UnConfirmedServiceRequest request) where T : UnConfirmedServiceRequest
         {
             if (request.Specified)
                 return (T) (object) request;
 
-            UnconfirmedRequestParserBase parser = _uServiceAckParsers[typeof (T)];
+            UnconfirmedRequestParserBase parser = _unconfirmedRequestParsers[typeof (T)];
             MemoryStream stream = new MemoryStream(((UnSpecifiedUnconfirmedServiceRequest) (object) request).Content);
             T transformedReq = (T) (object) parser.Parse(stream);
 

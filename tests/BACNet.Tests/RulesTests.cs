@@ -34,7 +34,7 @@ namespace BACNet.Tests
             public void Raise(params byte[] npdu) => Indication?.Invoke(this, new VllDuIndication { Data = npdu.ToList(), VSource = new VMacAddress(new byte[] { 127, 0, 0, 1, 0xBA, 0xC0 }) });
             public void Send(DataLinkDataUnitRequest message) { }
             public Task SendAsync(DataLinkDataUnitRequest request) => Task.CompletedTask;
-            public IDataUnitFactory GetFactory() => new VirtaulLinkLayerFactory();
+            public IDataUnitFactory GetFactory() => new VirtualLinkLayerFactory();
         }
 
         [Fact]

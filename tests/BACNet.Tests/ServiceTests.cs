@@ -44,7 +44,7 @@ namespace BACNet.Tests
             Device = new BacnetDevice(70001, Container.Resolve<ILayer>(), Container.Resolve<ILogger>());
             // The loopback subnet's broadcast address, which needs the socket's broadcast option.
             BACNetService.BroadcastAddress = IPAddress.Parse("127.255.255.255");
-            VirtaulLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(BACNetService.BroadcastAddress.GetAddressBytes(), 0);
+            VirtualLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(BACNetService.BroadcastAddress.GetAddressBytes(), 0);
             Service = Container.Resolve<IBService>();
         }
 

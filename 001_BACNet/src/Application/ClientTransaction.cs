@@ -82,7 +82,7 @@ namespace BACNet.Application
                         {
                             if (complexAck.MoreFollows)
                             {
-                                var firstSegment = complexAck.SerivceAck as UnSpecifiedConfirmedServiceAck;
+                                var firstSegment = complexAck.ServiceAck as UnSpecifiedConfirmedServiceAck;
                                 if (firstSegment?.Content == null)
                                     return;
 
@@ -90,7 +90,7 @@ namespace BACNet.Application
                                 // receives the combined content.
                                 Segments[complexAck.SequenceNumber] = firstSegment.Content;
 
-                                Confirm = new ConfServConfirm(nDataUnitIndication, complexAck.ServiceChoice, complexAck.SerivceAck);
+                                Confirm = new ConfServConfirm(nDataUnitIndication, complexAck.ServiceChoice, complexAck.ServiceAck);
 
                                 // Each segment is acknowledged with window size 1, so the peer
                                 // sends one segment at a time.
@@ -102,7 +102,7 @@ namespace BACNet.Application
                         }
                         else
                         {
-                            Confirm = new ConfServConfirm(nDataUnitIndication, complexAck.ServiceChoice, complexAck.SerivceAck);
+                            Confirm = new ConfServConfirm(nDataUnitIndication, complexAck.ServiceChoice, complexAck.ServiceAck);
                         }
                         break;
 
@@ -145,7 +145,7 @@ namespace BACNet.Application
 
                         if (complexAck.SegmentedMessage)
                         {
-                            var segment = complexAck.SerivceAck as UnSpecifiedConfirmedServiceAck;
+                            var segment = complexAck.ServiceAck as UnSpecifiedConfirmedServiceAck;
                             if (segment?.Content == null)
                                 return;
 

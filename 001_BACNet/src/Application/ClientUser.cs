@@ -56,7 +56,7 @@ namespace BACNet.Application
 
         public async Task SendAsync(UnconfServRequest request, CancellationToken cancellationToken)
         {
-            var unconfirmedRequsetPdu = new UnconfirmedRequsetPdu
+            var unconfirmedRequestPdu = new UnconfirmedRequestPdu
             {
                 ServiceChoice = request.ServiceChoice,
                 ServiceRequest = request.Request
@@ -64,7 +64,7 @@ namespace BACNet.Application
             var nRequest = new NDataUnitRequest
             {
                 DestinationAddress = request.Da,
-                Data = unconfirmedRequsetPdu.GetBytes().ToArray(),
+                Data = unconfirmedRequestPdu.GetBytes().ToArray(),
                 DataExpectingReply = false,
                 NetworkPriority = request.Np
             };

@@ -131,7 +131,7 @@ namespace BACNet.Application
             {
                 if (serviceResponse.IsSimple)
                     return new SimpleAck();
-                return new ComplexAck { SerivceAck = serviceResponse.ServiceAck };
+                return new ComplexAck { ServiceAck = serviceResponse.ServiceAck };
             }
             throw new ArgumentException(Resources.ApplicationResponseNotCompletedExceptionMessage);
         }

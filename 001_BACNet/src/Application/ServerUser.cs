@@ -67,8 +67,8 @@ namespace BACNet.Application
 
         public void UnconfirmedRequestPduAccepted(NDataUnitIndication nDataUnitIndication, Pdu apdu)
         {
-            var unconfRequsetPdu = (UnconfirmedRequsetPdu)apdu;
-            var unconfRequest    = new UnconfServIndication(nDataUnitIndication, unconfRequsetPdu);
+            var unconfRequestPdu = (UnconfirmedRequestPdu)apdu;
+            var unconfRequest    = new UnconfServIndication(nDataUnitIndication, unconfRequestPdu);
             Logger?.Write(Properties.Resources.ApplicationUnconfServiceRequestReceivedMessageFormat, unconfRequest.ServiceChoice);
 
             OnUnconfirmedServiceIndication(unconfRequest);

@@ -11,10 +11,10 @@ namespace BACNet.Application
         {
         }
         
-        public UnconfServIndication(NDataUnitIndication nDataUnitIndication, UnconfirmedRequsetPdu unconfRequsetPdu) : base(nDataUnitIndication)
+        public UnconfServIndication(NDataUnitIndication nDataUnitIndication, UnconfirmedRequestPdu unconfRequestPdu) : base(nDataUnitIndication)
         {
-            this.Request        = unconfRequsetPdu.ServiceRequest;
-            this.ServiceChoice  = unconfRequsetPdu.ServiceChoice;
+            this.Request        = unconfRequestPdu.ServiceRequest;
+            this.ServiceChoice  = unconfRequestPdu.ServiceChoice;
         }
 
         public UnConfirmedServiceRequest Request { get; set; }

@@ -36,14 +36,14 @@ namespace BACNet.Parsing
     /// <summary>
     /// The head byte is not used; the service choice is the next byte in the stream.
     /// </summary>
-    private UnconfirmedRequsetPdu GetUnConfirmedRequest(byte head, Stream stream)
+    private UnconfirmedRequestPdu GetUnConfirmedRequest(byte head, Stream stream)
     {
-      var unconfirmedRequsetPdu = new UnconfirmedRequsetPdu
+      var unconfirmedRequestPdu = new UnconfirmedRequestPdu
       {
         ServiceChoice = (UnconfirmedServiceChoiceEnum) stream.ReadByte()
       };
 
-      return unconfirmedRequsetPdu;
+      return unconfirmedRequestPdu;
     }
 
     private UnConfirmedServiceRequest GetServiceRequest(UnconfirmedServiceChoiceEnum serviceChoice, Stream stream)

@@ -29,7 +29,7 @@ namespace BACNet.VirtualLink
 			BacnetVirtualLinkControlInformation.FunctionEnum.OriginalBroadcastNpdu,
 			BacnetVirtualLinkControlInformation.FunctionEnum.OriginalUnicastNpdu
 		};
-		private static readonly IDataUnitFactory VllFactory = new VirtaulLinkLayerFactory();
+		private static readonly IDataUnitFactory VllFactory = new VirtualLinkLayerFactory();
 		private Thread _listening;
 
 		public VirtualLayer()
@@ -139,7 +139,7 @@ namespace BACNet.VirtualLink
 		}
 	}
 
-	public class VirtaulLinkLayerFactory : IDataUnitFactory
+	public class VirtualLinkLayerFactory : IDataUnitFactory
 	{
 		public static uint CurrentBroadcastAddress = uint.MaxValue;
 
