@@ -19,8 +19,7 @@ namespace BACNet
             var day = appTag.Content[2];
             var weekday = appTag.Content[3];
 
-            var dateTimeValue = new DateValue(ToNullable(year)+1900, ToNullable(month), ToNullable(day), ToNullable(weekday));
-            return dateTimeValue;
+            return new DateValue(ToNullable(year)+1900, ToNullable(month), ToNullable(day), ToNullable(weekday));
         }
 
         public int? ToNullable(int val)

@@ -142,23 +142,23 @@ namespace BACNet
 					ContextTag subTag1Cont = tag.SubTags[v] as ContextTag;
 
 					// Period kind 3 is a calendar reference; only its instance number is kept.
-					ObjectIdentifier value1 = subTag1Cont.ToObjectIdentifier();
-					string ostNumb = ((uint)(value1.InstanceNumber)).ToString();
+					ObjectIdentifier calendarId = subTag1Cont.ToObjectIdentifier();
+					string calendarNumber = calendarId.InstanceNumber.ToString();
 					string type = "3,";
 
-					calData = type + ostNumb + ",";
+					calData = type + calendarNumber + ",";
 
 				}
 
 				//SaveOfInnerData
 				//---------------------
 				ComplexTag subTag2 = (ComplexTag)tag.SubTags[v + 1];
-				Tag strPriority = tag.SubTags[v + 2];
+				Tag priorityTag = tag.SubTags[v + 2];
 				// The events must come as time and value pairs.
 				if (subTag2.SubTags.Length % 2 != 0) throw new ParsingException("ExceptionShedule - expected pairs of time and value tags");
 
 				// The priority follows every period, as in "0,<date>,10,".
-				int prior = strPriority.ToUInt16();
+				int prior = priorityTag.ToUInt16();
 				string strPriorityS = prior.ToString();
 				calData += strPriorityS + ",";
 
@@ -176,8 +176,8 @@ namespace BACNet
 
 					AppTag timeTag = (AppTag)subTag2.SubTags[subi];
 
-					TimeValue strLabel = TimeParser.GetTimePropertyValue(timeTag);
-					value += strLabel.Value.ToCompactString() + ",";
+					TimeValue eventTime = TimeParser.GetTimePropertyValue(timeTag);
+					value += eventTime.Value.ToCompactString() + ",";
 
 					AppTag subTag2Sub = (AppTag)subTag2.SubTags[subi + 1];
 
@@ -305,8 +305,8 @@ namespace BACNet
 					else if (subTag2Sub.TagType == AppTag.TypeEnum.Date)
 					{
 						{
-							DateValue number = DateParser.GetDatePropertyValue(subTag2Sub);
-							string valToS = number.Value.ToCompactString();
+							DateValue date = DateParser.GetDatePropertyValue(subTag2Sub);
+							string valToS = date.Value.ToCompactString();
 
 							string LabelInfo = ((uint)subTag2Sub.TagType).ToString();
 							string lenInfo = valToS.Length.ToString();
@@ -316,8 +316,8 @@ namespace BACNet
 					else if (subTag2Sub.TagType == AppTag.TypeEnum.Time)
 					{
 						{
-							TimeValue number = TimeParser.GetTimePropertyValue(subTag2Sub);
-							string valToS = number.Value.ToCompactString();
+							TimeValue time = TimeParser.GetTimePropertyValue(subTag2Sub);
+							string valToS = time.Value.ToCompactString();
 
 							string LabelInfo = ((uint)subTag2Sub.TagType).ToString();
 							string lenInfo = valToS.Length.ToString();
@@ -328,11 +328,11 @@ namespace BACNet
 					else if (subTag2Sub.TagType == AppTag.TypeEnum.ObjectIdentifier)
 					{
 						{
-							ObjectIdentifier number = subTag2Sub.ToObjectIdentifier();
-							string copinNumb = ((int)(number.ObjectType)).ToString();
-							string ostNumb = ((uint)(number.InstanceNumber)).ToString();
+							ObjectIdentifier objectId = subTag2Sub.ToObjectIdentifier();
+							string objectType = ((int)objectId.ObjectType).ToString();
+							string instanceNumber = objectId.InstanceNumber.ToString();
 
-							value += "12" + "," + copinNumb + "," + ostNumb;
+							value += "12" + "," + objectType + "," + instanceNumber;
 						}
 					}
 					else

@@ -27,7 +27,7 @@ namespace BACNet
         {
             var array = new Models.Array<IntValue>();
             foreach (AppTag appTag in tag.SubTags) {
-                array.Add(new IntValue((appTag).ToInt32()));
+                array.Add(new IntValue(appTag.ToInt32()));
             }
 
             return array;

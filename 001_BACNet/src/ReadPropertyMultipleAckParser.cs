@@ -65,7 +65,7 @@ namespace BACNet
             {
                 if(Support.SupportInformation.Instance.IsSupported(objectType, result.PropertyId)) {
                     var info = Support.SupportInformation.Instance.GetPropertyInfo(objectType, result.PropertyId);
-                    result.Value = Support.SupportInformation.Instance.GetPropertyInfo(objectType, result.PropertyId) == null ? null : ReadPropertyValue(tagBases[4] as ComplexTag, info, result.PropertyArrayIndex);
+                    result.Value = info == null ? null : ReadPropertyValue(tagBases[4] as ComplexTag, info, result.PropertyArrayIndex);
                 }
             }
             if (tagBases.ContainsKey(5))

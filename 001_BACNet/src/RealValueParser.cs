@@ -27,7 +27,7 @@ namespace BACNet
         {
             var array = new Models.Array<RealValue>();
             foreach (AppTag appTag in tag.SubTags) {
-                array.Add(new RealValue((appTag).ToFloat()));
+                array.Add(new RealValue(appTag.ToFloat()));
             }
 
             return array;

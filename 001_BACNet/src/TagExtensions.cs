@@ -8,13 +8,12 @@ namespace BACNet
     {
         public static ObjectIdentifier ToObjectIdentifier(this Tag tag)
         {
-            var tags = tag.Content;
-            if (BitConverter.IsLittleEndian) tags = tags.Reverse().ToArray();
-            var num = BitConverter.ToUInt32(tags, 0);
-            var objectType = (ObjectTypeEnum)(num >> 22);
-            var num2 = num & 4194303u;
-            var objectIdentifier = new ObjectIdentifier(objectType, num2);
-            return objectIdentifier;
+            var bytes = tag.Content;
+            if (BitConverter.IsLittleEndian) bytes = bytes.Reverse().ToArray();
+            var word = BitConverter.ToUInt32(bytes, 0);
+            var objectType = (ObjectTypeEnum)(word >> 22);
+            var instanceNumber = word & ObjectIdentifier.MaxInstanceNumber;
+            return new ObjectIdentifier(objectType, instanceNumber);
         }
 
         public static PropertyIdEnum ToPropertyIdentifier(this Tag tag)

@@ -138,8 +138,8 @@ namespace BACNet
             if (!tagHeader.IsClass &&
                 tagHeader.TagNumber == (int)AppTag.TypeEnum.Boolean)
                 return tagHeader.ValueLengthType == 0x00
-                    ? new byte[] {(byte) 0x00}
-                    : new byte[] {(byte) 0x01};
+                    ? new byte[] {0x00}
+                    : new byte[] {0x01};
 
             var contLength = GetLength(stream, tagHeader);
             if (!stream.CanSeek) return ReadBytes(stream, contLength);

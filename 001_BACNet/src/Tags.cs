@@ -72,18 +72,18 @@ namespace BACNet
                 tagHeader |= 0b0000_1000;
             tagHeader |= (byte)(ValLenType & 0b111);
 
-            var navBytes = new List<byte>{ tagHeader };
+            var bytes = new List<byte>{ tagHeader };
 
             // Context tag numbers of 15 or more are written in a byte after the header.
             if (IsClass && TagNumber >= 15)
-                navBytes.Add(TagNumber);
+                bytes.Add(TagNumber);
 
-            navBytes.AddRange(GetAdditionalLength());
+            bytes.AddRange(GetAdditionalLength());
 
             if (Content != null)
-                navBytes.AddRange(Content);
+                bytes.AddRange(Content);
 
-            return navBytes;
+            return bytes;
         }
 
         protected bool Equals(Tag other)

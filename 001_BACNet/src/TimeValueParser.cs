@@ -19,8 +19,7 @@ namespace BACNet
             var second = appTag.Content[2];
             var hundredth = appTag.Content[3];
 
-            var timeValue = new TimeValue(ToNullable(hour), ToNullable(minute), ToNullable(second), ToNullable(hundredth));
-            return timeValue;
+            return new TimeValue(ToNullable(hour), ToNullable(minute), ToNullable(second), ToNullable(hundredth));
         }
 
         public int? ToNullable(int val)

@@ -27,7 +27,7 @@ namespace BACNet
         {
             var array = new Models.Array<UIntValue>();
             foreach (AppTag appTag in tag.SubTags) {
-                array.Add(new UIntValue((appTag).ToUInt32()));
+                array.Add(new UIntValue(appTag.ToUInt32()));
             }
 
             return array;

@@ -41,10 +41,10 @@ namespace BACNet
 					// An event whose value is Null is dropped, separator included.
 					if (subTag2.TagType == AppTag.TypeEnum.Null) continue;
 					if (value.Length != dayStart) value += ",";
-					TimeValue strLabel = TimeParser.GetTimePropertyValue(subTag1);
+					TimeValue eventTime = TimeParser.GetTimePropertyValue(subTag1);
 					// Every event is written as time, type code, text length, text; for example 25
 					// as an unsigned integer gives "<time>,2,2,25" when the type code is 2.
-					value += strLabel.Value.ToCompactString() + ",";
+					value += eventTime.Value.ToCompactString() + ",";
 
 					if (subTag2.TagType == AppTag.TypeEnum.Boolean)
 					{
@@ -184,8 +184,8 @@ namespace BACNet
 					else if (subTag2.TagType == AppTag.TypeEnum.Date)
 					{
 						{
-							DateValue number = DateParser.GetDatePropertyValue(subTag2);
-							string valToS = number.Value.ToCompactString();
+							DateValue date = DateParser.GetDatePropertyValue(subTag2);
+							string valToS = date.Value.ToCompactString();
 							string LabelInfo = ((uint)subTag2.TagType).ToString();
 							string lenInfo = valToS.Length.ToString();
 							value += LabelInfo + "," + lenInfo + "," + valToS;
@@ -194,8 +194,8 @@ namespace BACNet
 					else if (subTag2.TagType == AppTag.TypeEnum.Time)
 					{
 						{
-							TimeValue number = TimeParser.GetTimePropertyValue(subTag2);
-							string valToS = number.Value.ToCompactString();
+							TimeValue time = TimeParser.GetTimePropertyValue(subTag2);
+							string valToS = time.Value.ToCompactString();
 							string LabelInfo = ((uint)subTag2.TagType).ToString();
 							string lenInfo = valToS.Length.ToString();
 							value += LabelInfo + "," + lenInfo + "," + valToS;
@@ -204,12 +204,12 @@ namespace BACNet
 					else if (subTag2.TagType == AppTag.TypeEnum.ObjectIdentifier)
 					{
 						{
-							ObjectIdentifier number = subTag2.ToObjectIdentifier();
-							string copinNumb = ((int)(number.ObjectType)).ToString();
-							string ostNumb = ((uint)(number.InstanceNumber)).ToString();
+							ObjectIdentifier objectId = subTag2.ToObjectIdentifier();
+							string objectType = ((int)objectId.ObjectType).ToString();
+							string instanceNumber = objectId.InstanceNumber.ToString();
 							// Object identifiers are written as code 12, then object type and
 							// instance number, with no length field.
-							value += "12" + "," + copinNumb + "," + ostNumb;
+							value += "12" + "," + objectType + "," + instanceNumber;
 						}
 					}
 

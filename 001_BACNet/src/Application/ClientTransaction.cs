@@ -251,7 +251,7 @@ namespace BACNet.Application
 
             // Not awaited; when the delay ends, TimeOut runs. If the token is cancelled, the
             // delay ends at once and TimeOut reports the cancel.
-            Task.Delay(TOut, _cancellationToken).ContinueWith(asc => TimeOut());
+            Task.Delay(TOut, _cancellationToken).ContinueWith(delay => TimeOut());
         }
 
         public ConfServRequest CurrentRequest { get; set; }
@@ -294,7 +294,7 @@ namespace BACNet.Application
             // The resend is not awaited; any send failure goes unobserved.
             Network.SendAsync(nDataUnitRequest, _cancellationToken);
             State = StateEnum.AwaitConfirmation;
-            Task.Delay(TOut, _cancellationToken).ContinueWith(prescendanceTask => TimeOut());
+            Task.Delay(TOut, _cancellationToken).ContinueWith(delay => TimeOut());
         }
 
         private ConfirmedRequestPdu GetRequestPdu(ConfServRequest request)

@@ -38,12 +38,10 @@ namespace BACNet.Parsing
     /// </summary>
     private UnconfirmedRequestPdu GetUnConfirmedRequest(byte head, Stream stream)
     {
-      var unconfirmedRequestPdu = new UnconfirmedRequestPdu
+      return new UnconfirmedRequestPdu
       {
         ServiceChoice = (UnconfirmedServiceChoiceEnum) stream.ReadByte()
       };
-
-      return unconfirmedRequestPdu;
     }
 
     private UnConfirmedServiceRequest GetServiceRequest(UnconfirmedServiceChoiceEnum serviceChoice, Stream stream)

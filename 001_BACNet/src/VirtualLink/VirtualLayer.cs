@@ -23,7 +23,7 @@ namespace BACNet.VirtualLink
 		/// Shared across instances and overwritten by the listener thread on every received
 		/// datagram.
 		/// </summary>
-		public static IPEndPoint LastFrom = new IPEndPoint(IPAddress.Any, 47808);
+		public static IPEndPoint LastFrom = new IPEndPoint(IPAddress.Any, port);
 		BacnetVirtualLinkControlInformation.FunctionEnum[] _knownPackets = new[]
 		{
 			BacnetVirtualLinkControlInformation.FunctionEnum.OriginalBroadcastNpdu,
@@ -82,7 +82,7 @@ namespace BACNet.VirtualLink
 		private BvlPdu GetBvlPdu(byte[] message)
 		{
 			// The first byte must be 0x81, the BACnet/IP link type; anything else is rejected.
-			if (message[0] != 0x81)
+			if (message[0] != BacnetVirtualLinkControlInformation.Type)
 				throw new ApplicationException(Resources.DataLinkWrongPacketFormatExceptionMessage);
 
 			var bvlci = new BacnetVirtualLinkControlInformation
@@ -109,9 +109,9 @@ namespace BACNet.VirtualLink
 			var bvlUnitData = request as VllDuRequest;
 			var bvlPdu = GetMessage(bvlUnitData);
 
-			var endPoint = new IPEndPoint((long)bvlUnitData.VDestination.Address, (int)bvlUnitData.VDestination.Port);
+			var endPoint = new IPEndPoint(bvlUnitData.VDestination.Address, bvlUnitData.VDestination.Port);
 			var message = bvlPdu.GetBytes().ToArray();
-			var sended = await _client.SendAsync(message, message.Length, endPoint);
+			await _client.SendAsync(message, message.Length, endPoint);
 		}
 
 		public IDataUnitFactory GetFactory()
@@ -134,8 +134,7 @@ namespace BACNet.VirtualLink
 
 		protected virtual void OnIndication(VllDuIndication e)
 		{
-			var handler = Indication;
-			handler?.Invoke(this, e);
+			Indication?.Invoke(this, e);
 		}
 	}
 
