@@ -32,7 +32,7 @@ namespace BACNet
 
 				string calData = "";
 
-				//SaveOfCalendarData - Ok
+				//SaveOfCalendarData
 				//---------------------
 				ComplexTag subTag1 = tag.SubTags[v] as ComplexTag;
 				// A complex first tag holds a date, a date range or a week-and-day pattern;
