@@ -61,7 +61,7 @@ namespace BACNet
             TaskCompletionSource<DeviceDescription> tcs = new TaskCompletionSource<DeviceDescription>();
             // Only I-Am indications are handled. The first reply completes the task, but result is
             // reassigned by every I-Am that arrives before the handler is removed.
-            EventHandler<UnconfServIndication> delegat = (s, e) =>
+            EventHandler<UnconfServIndication> onIAm = (s, e) =>
                                                          {
                                                              if (e.ServiceChoice != UnconfirmedServiceChoiceEnum.IAm)
                                                                  return;
@@ -87,7 +87,7 @@ namespace BACNet
                                                              tcs.TrySetResult(result);
                                                          };
 
-            AppLayer.ServerUser.UnconfirmedServiceIndication += delegat;
+            AppLayer.ServerUser.UnconfirmedServiceIndication += onIAm;
             try
             {
                 VirtualLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(addr.GetAddressBytes(), 0);
@@ -103,7 +103,7 @@ namespace BACNet
             }
             finally
             {
-                AppLayer.ServerUser.UnconfirmedServiceIndication -= delegat;
+                AppLayer.ServerUser.UnconfirmedServiceIndication -= onIAm;
             }
             // The device is appended without checking whether Devices already holds it, so
             // repeated lookups add duplicates.
@@ -134,7 +134,7 @@ namespace BACNet
             foreach (IPAddress baddr in broadcasts)
             {
                 TaskCompletionSource<IEnumerable<DeviceDescription>> tcs = new TaskCompletionSource<IEnumerable<DeviceDescription>>();
-                EventHandler<UnconfServIndication> delat = (s, e) =>
+                EventHandler<UnconfServIndication> onIAm = (s, e) =>
                                                            {
                                                                if (e.ServiceChoice != UnconfirmedServiceChoiceEnum.IAm)
                                                                    return;
@@ -152,23 +152,11 @@ namespace BACNet
                                                                            Id =
                                                                                new GlobalDeviceId
                                                                                {
-                                                                                   DeviceNumber =
-                                                                                       deviceNo,
-                                                                                   NetworkAddress
-                                                                                       =
-                                                                                       e.Sa
-                                                                                        ?.Net
-                                                                                       ??
-                                                                                       0
+                                                                                   DeviceNumber = deviceNo,
+                                                                                   NetworkAddress = e.Sa?.Net ?? 0
                                                                                },
-                                                                           MacAddress =
-                                                                               e.
-                                                                                   Sa
-                                                                                ?.MacAddress
-                                                                           ??
-                                                                           new byte[0],
-                                                                           IpAddress =
-                                                                               VirtualLayer.LastFrom.Address.ToString(),
+                                                                           MacAddress = e.Sa?.MacAddress ?? new byte[0],
+                                                                           IpAddress = VirtualLayer.LastFrom.Address.ToString(),
                                                                            SegmentationSupported = req.SegmentationSupported,
                                                                            MaxApduLengthAccepted = req.MaxApduLengthAccepted,
                                                                            VendorId = req.VendorId
@@ -182,7 +170,7 @@ namespace BACNet
                                                                    tcs.TrySetResult(result);
                                                            };
 
-                AppLayer.ServerUser.UnconfirmedServiceIndication += delat;
+                AppLayer.ServerUser.UnconfirmedServiceIndication += onIAm;
                 try
                 {
                     VirtualLinkLayerFactory.CurrentBroadcastAddress = BitConverter.ToUInt32(baddr.GetAddressBytes(), 0);
@@ -198,7 +186,7 @@ namespace BACNet
                 {
                     // The handler is removed before the cancellation check, so a cancelled or
                     // failed search leaves no subscription behind.
-                    AppLayer.ServerUser.UnconfirmedServiceIndication -= delat;
+                    AppLayer.ServerUser.UnconfirmedServiceIndication -= onIAm;
                 }
 
                 cancellationToken.ThrowIfCancellationRequested();
@@ -243,21 +231,20 @@ namespace BACNet
         /// </summary>
         public static List<IPAddress> GetAllBroadcasts()
         {
-            List<IPAddress> ret = new List<IPAddress> {BroadcastAddress};
-            return ret;
+            return new List<IPAddress> {BroadcastAddress};
         }
 
         public static IPAddress GetBroadcastAddress(IPAddress address, IPAddress subnetMask)
         {
-            byte[] ipAdressBytes = address.GetAddressBytes();
+            byte[] ipAddressBytes = address.GetAddressBytes();
             byte[] subnetMaskBytes = subnetMask.GetAddressBytes();
 
-            if (ipAdressBytes.Length != subnetMaskBytes.Length) throw new ArgumentException("Lengths of IP address and subnet mask do not match.");
+            if (ipAddressBytes.Length != subnetMaskBytes.Length) throw new ArgumentException("Lengths of IP address and subnet mask do not match.");
 
-            byte[] broadcastAddress = new byte[ipAdressBytes.Length];
+            byte[] broadcastAddress = new byte[ipAddressBytes.Length];
             for (int i = 0; i < broadcastAddress.Length; i++)
             {
-                broadcastAddress[i] = (byte) (ipAdressBytes[i] | subnetMaskBytes[i] ^ 255);
+                broadcastAddress[i] = (byte) (ipAddressBytes[i] | subnetMaskBytes[i] ^ 255);
             }
             return new IPAddress(broadcastAddress);
         }
@@ -278,9 +265,7 @@ namespace BACNet
             int count = (int) (highLimit - lowLimit) + 1;
             int[] expectedIds = Enumerable.Range((int) lowLimit.Value, count).ToArray();
 
-            bool ret = expectedIds.All(id => devices.Any(dev => dev.Id.DeviceNumber == id));
-
-            return ret;
+            return expectedIds.All(id => devices.Any(dev => dev.Id.DeviceNumber == id));
         }
 
         /// <summary>
@@ -291,13 +276,11 @@ namespace BACNet
         public T GetUServiceRequest<T>(UnConfirmedServiceRequest request) where T : UnConfirmedServiceRequest
         {
             if (request.Specified)
-                return (T) (object) request;
+                return (T) request;
 
             UnconfirmedRequestParserBase parser = _unconfirmedRequestParsers[typeof (T)];
-            MemoryStream stream = new MemoryStream(((UnSpecifiedUnconfirmedServiceRequest) (object) request).Content);
-            T transformedReq = (T) (object) parser.Parse(stream);
-
-            return transformedReq;
+            MemoryStream stream = new MemoryStream(((UnSpecifiedUnconfirmedServiceRequest) request).Content);
+            return (T) parser.Parse(stream);
         }
 
         /// <summary>
@@ -307,19 +290,16 @@ namespace BACNet
         public T GetServiceAck<T>(ConfirmedServiceAck serviceAck) where T : ConfirmedServiceAck
         {
             if (serviceAck.Specified)
-                return (T) (object) serviceAck;
+                return (T) serviceAck;
 
             ServiceAckParserBase parser = _serviceAckParsers[typeof (T)];
-            MemoryStream stream = new MemoryStream(((UnSpecifiedConfirmedServiceAck) (object) serviceAck).Content);
-            T transformedAck = (T) (object) parser.Parse(stream);
-
-            return transformedAck;
+            MemoryStream stream = new MemoryStream(((UnSpecifiedConfirmedServiceAck) serviceAck).Content);
+            return (T) parser.Parse(stream);
         }
 
         public async Task<Property[]> GetAllProperties(GlobalDeviceId deviceId, byte[] mac, CancellationToken ct)
         {
-            Property[] props = await GetAllProperties(GetDevice(deviceId, mac), ct);
-            return props;
+            return await GetAllProperties(GetDevice(deviceId, mac), ct);
         }
 
         /// <summary>
@@ -483,8 +463,7 @@ namespace BACNet
 
         public async Task<List<ObjectBase>> GetObjects(GlobalDeviceId deviceId, byte[] mac, CancellationToken ct)
         {
-            List<ObjectBase> objs = await GetObjects(GetDevice(deviceId, mac), ct);
-            return objs;
+            return await GetObjects(GetDevice(deviceId, mac), ct);
         }
 
         /// <summary>
@@ -503,8 +482,7 @@ namespace BACNet
 
         private async Task<List<ReadAccessResult>> ReadPropertyMultiple(GlobalDeviceId deviceId, byte[] mac, List<ReadAccessSpecification> readAccessSpecifications, CancellationToken ct)
         {
-            List<ReadAccessResult> results = await ReadPropertyMultiple(GetDevice(deviceId, mac), readAccessSpecifications, ct);
-            return results;
+            return await ReadPropertyMultiple(GetDevice(deviceId, mac), readAccessSpecifications, ct);
         }
 
         /// <summary>
@@ -544,8 +522,7 @@ namespace BACNet
 
         public async Task<BACNet.Models.PropertyValue> ReadPropertyAsync(GlobalDeviceId deviceId, byte[] mac, ObjectIdentifier objectId, PropertyIdEnum propertyId, uint? idx, CancellationToken ct)
         {
-            BACNet.Models.PropertyValue propertyValue = await ReadPropertyAsync(GetDevice(deviceId, mac), objectId, propertyId, idx, ct);
-            return propertyValue;
+            return await ReadPropertyAsync(GetDevice(deviceId, mac), objectId, propertyId, idx, ct);
         }
 
         /// <summary>

@@ -56,11 +56,11 @@ namespace BACNet
         {
         }
 
-        public VMacAddress(byte[]ipAdressBytes, ushort port)
+        public VMacAddress(byte[]ipAddressBytes, ushort port)
         {
             // Only the first four bytes of the IP address are used; shorter input throws.
             for (int i = 0; i < 4; i++)
-                _macAddress[i] = ipAdressBytes[i];
+                _macAddress[i] = ipAddressBytes[i];
             Port = port;
         }
 
