@@ -47,7 +47,7 @@ namespace BacnetImport
 
     Task MyTask;
     CancellationTokenSource StopToken;
-    static ILog Log1;
+    static ILog Log;
 
     public RegistryModel Reg1
     {
@@ -55,7 +55,7 @@ namespace BacnetImport
       set { SetValue(Reg, value); }
     }
     InputBacnetDevice InputDevice;
-    static List<BacnetTag> Arr1 = new List<BacnetTag>();
+    static List<BacnetTag> AllTags = new List<BacnetTag>();
     BacNode _Device = null;
     public BacNode Device
     {
@@ -110,8 +110,8 @@ namespace BacnetImport
       try
       {
         // This takes the list behind the tree's current model. After a filter, that is a clone of
-        // Arr1 and not Arr1 itself.
-        List<BacnetTag> AccessAll = ((RegistryModel)_tree.Model).Arr1;
+        // AllTags and not AllTags itself.
+        List<BacnetTag> AccessAll = ((RegistryModel)_tree.Model).Tags;
         StringBuilder sb = new StringBuilder();
         sb.AppendLine("Name;DataType;Access;ObjectType;ObjectNumber;PropertyType;Comment");
 
@@ -133,9 +133,9 @@ namespace BacnetImport
         MessageBox.Show(err.Message, Properties.Resources.Error, MessageBoxButton.OK, MessageBoxImage.Error);
         return;
       }
-      // Once the file is written, the window closes and the shared static Arr1 is cleared.
+      // Once the file is written, the window closes and the shared static AllTags is cleared.
       Close();
-      Arr1.Clear();
+      AllTags.Clear();
       return;
     }
 
@@ -382,8 +382,8 @@ namespace BacnetImport
           byte_mac[4] = (byte)port1;
           byte_mac[5] = (byte)port2;
 
-          BacnetAddress R_A = new BacnetAddress(BacnetAddressTypes.None, (ushort)InputDevice.Network, byte_mac);
-          RemoteAddress.RoutedSource = R_A;
+          BacnetAddress routedSource = new BacnetAddress(BacnetAddressTypes.None, (ushort)InputDevice.Network, byte_mac);
+          RemoteAddress.RoutedSource = routedSource;
         }
 
         CommonParameters.GetNetworks(out List<NetworkProperty> Networks);
@@ -496,8 +496,8 @@ namespace BacnetImport
     private Task ReadDeviceTagsAsync()
     {
       // The checks and values live on the list behind the shown tree, which after a filter holds
-      // clones of Arr1. The token is this read's own, so a later read does not replace it.
-      List<BacnetTag> Tags = (_tree.Model as RegistryModel)?.Arr1 ?? Arr1;
+      // clones of AllTags. The token is this read's own, so a later read does not replace it.
+      List<BacnetTag> Tags = (_tree.Model as RegistryModel)?.Tags ?? AllTags;
       CancellationTokenSource stopToken = StopToken;
       return Task.Run(() =>
       {
@@ -849,16 +849,16 @@ namespace BacnetImport
 
       if (ResTags == null) { return; }
 
-      // Arr1 is cleared only after a read that succeeded. If the read fails or is stopped, the
-      // tree and Arr1 keep the old model.
-      Arr1.Clear();
+      // AllTags is cleared only after a read that succeeded. If the read fails or is stopped, the
+      // tree and AllTags keep the old model.
+      AllTags.Clear();
       foreach (BacnetTag Tag in ResTags)
       {
-        Arr1.Add(Tag);
+        AllTags.Add(Tag);
       }
 
       Reg1 = new RegistryModel();
-      Reg1.Arr1 = Arr1;
+      Reg1.Tags = AllTags;
       this._tree.Model = Reg1;
 
       Logger.SendMessage("Getting tags complete", TypeMessage.Info, true);
@@ -1018,7 +1018,7 @@ namespace BacnetImport
 
         // Put Checked Tags into accessTags
         List<BacnetTag> CheckedTags = new List<BacnetTag>();
-        List<BacnetTag> Node = ((RegistryModel)_tree.Model).Arr1;
+        List<BacnetTag> Node = ((RegistryModel)_tree.Model).Tags;
 
         // When OnlyCheck is false, every leaf with a non-empty Object is exported, checked or not.
         GetCheckedTags(ref Node, StateRead++, ref CheckedTags, OnlyCheck);
@@ -1187,7 +1187,7 @@ namespace BacnetImport
         RegistryModel RegTemp = new RegistryModel();
         this._tree.Model = RegTemp;
 
-        Arr1.Clear();
+        AllTags.Clear();
 
         InitFilterSettings();
 
@@ -1204,7 +1204,7 @@ namespace BacnetImport
 
         Reg1 = new RegistryModel();
 
-        Reg1.Arr1 = Arr1;
+        Reg1.Tags = AllTags;
 
         this._tree.Model = Reg1;
       }
@@ -1223,7 +1223,7 @@ namespace BacnetImport
         return;
       }
 
-      List<BacnetTag> ExternalTags = ((RegistryModel)this._tree.Model).Arr1;
+      List<BacnetTag> ExternalTags = ((RegistryModel)this._tree.Model).Tags;
 
       SaveFileDialog saveFileDialog = new SaveFileDialog();
       saveFileDialog.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
@@ -1295,11 +1295,11 @@ namespace BacnetImport
       FilterObj = filterWindow.FilterObj;
       FilterProp = filterWindow.FilterProp;
 
-      if (Arr1.Count == 0) return;
+      if (AllTags.Count == 0) return;
 
-      // Filtering works on a deep copy of Arr1. Arr1 keeps every tag, and each filter starts again
+      // Filtering works on a deep copy of AllTags. AllTags keeps every tag, and each filter starts again
       // from the full list.
-      List<BacnetTag> TagsArr = Arr1.Select(x => Clone(x)).ToList();
+      List<BacnetTag> TagsArr = AllTags.Select(x => Clone(x)).ToList();
 
       List<String> SelectedProperties = new List<string>();
       foreach (TableProperty item in FilterProp)
@@ -1320,7 +1320,7 @@ namespace BacnetImport
       DeleteTags(ref TagsArr, ref SelectedProperties, ref SelectedObjects);
 
       Reg1 = new RegistryModel();
-      Reg1.Arr1 = TagsArr;
+      Reg1.Tags = TagsArr;
       this._tree.Model = Reg1;
     }
 
@@ -1426,8 +1426,8 @@ namespace BacnetImport
 
       finally
       {
-        // Log1 is set in finally so Message can log even when the log file could not be opened.
-        Log1 = LogManager.GetLogger("ImportTags");
+        // Log is set in finally so Message can log even when the log file could not be opened.
+        Log = LogManager.GetLogger("ImportTags");
       }
 
       InputDevice = new InputBacnetDevice();
@@ -1449,13 +1449,13 @@ namespace BacnetImport
       switch (Type)
       {
         case TypeMessage.Info:
-          Log1.Info(Message);
+          Log.Info(Message);
           break;
         case TypeMessage.Warn:
-          Log1.Warn(Message);
+          Log.Warn(Message);
           break;
         case TypeMessage.Error:
-          Log1.Error(Message);
+          Log.Error(Message);
           break;
         default: break;
       }
@@ -1606,7 +1606,7 @@ namespace BacnetImport
 
         foreach (BacnetTag acc in Tags)
         {
-          Arr1.Add(acc);
+          AllTags.Add(acc);
         }
 
         // The workbook is closed only on success. On an error, Quit in finally is the only

@@ -6,18 +6,18 @@ namespace BacnetImport
 {
     public class RegistryModel : ITreeModel
     {
-        public List<BacnetTag> Arr1 = new List<BacnetTag>(); 
+        public List<BacnetTag> Tags = new List<BacnetTag>(); 
 
         public IEnumerable GetChildren(object parent)
         {
             // A null parent means the root, which yields the top-level tags; any other type yields
             // nothing.
-            if (Arr1 != null)
+            if (Tags != null)
             {
                 BacnetTag BacT = parent as BacnetTag;
                 if (parent == null)
                 {
-                    foreach (var t1 in Arr1)
+                    foreach (var t1 in Tags)
                         yield return t1;
                 }
                 else if (BacT != null)

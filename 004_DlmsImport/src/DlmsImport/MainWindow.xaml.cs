@@ -66,7 +66,7 @@ namespace DlmsImport
         public static readonly DependencyProperty Reg = DependencyProperty.Register("Reg1", typeof(RegistryModel), typeof(MainWindow));
         #endregion
 
-        static List<DlmsTag> Arr1 = new List<DlmsTag>();
+        static List<DlmsTag> AllTags = new List<DlmsTag>();
 
         #region Tag Manipulation
         /// <summary>
@@ -175,20 +175,19 @@ namespace DlmsImport
         /// </summary>
         private void ImportTag()
         {
-            List<DlmsTag> Data1 = Arr1;
             StringBuilder sb = new StringBuilder();
             sb.AppendLine("Name;DataType;Access;Comment;OBIS;DlmsType;Scale;AttributeIndex;CaptureObjectOBIS;Historizing");
             using (FileStream fs = File.Open(OutFilePath, FileMode.Create))
             {
-                using (StreamWriter idf2 = new StreamWriter(fs, Encoding.Unicode))
+                using (StreamWriter writer = new StreamWriter(fs, Encoding.Unicode))
                 {
-                    AddTag(ref Data1, ref sb);
-                    idf2.Write(sb.ToString());
-                    idf2.Flush();
+                    AddTag(ref AllTags, ref sb);
+                    writer.Write(sb.ToString());
+                    writer.Flush();
                 }
             }
             Close();
-            Arr1.Clear();
+            AllTags.Clear();
         }
         /// <summary>
         /// Every node visited here is removed from its list once it has been written or skipped.
@@ -343,7 +342,7 @@ namespace DlmsImport
                 Excel.Worksheet ws = (Excel.Worksheet)wb.Sheets[1];
                 List<DlmsTag> Tags = new List<DlmsTag>();
                 // OnlyCheck false saves every leaf. True saves only checked leaves.
-                GetCheckedTags(ref Arr1, StateRead++, ref Tags, OnlyCheck);
+                GetCheckedTags(ref AllTags, StateRead++, ref Tags, OnlyCheck);
                 int Column = 1;
                 ws.Cells[1, Column++] = "Name";
                 ws.Cells[1, Column++] = "DataType";
@@ -403,12 +402,12 @@ namespace DlmsImport
             List<GXDLMSObject> objects = elements.ToList();
             // Sorting by parsed OBIS groups related items before they are inserted. A name that
             // fails to parse compares as equal rather than aborting the sort.
-            objects.Sort((OBIS, OBIS1) =>
+            objects.Sort((first, second) =>
             {
                 try
                 {
-                    OBISitem OBISI1 = new OBISitem(OBIS.Name.ToString());
-                    OBISitem OBISI2 = new OBISitem(OBIS1.Name.ToString());
+                    OBISitem OBISI1 = new OBISitem(first.Name.ToString());
+                    OBISitem OBISI2 = new OBISitem(second.Name.ToString());
                     return OBISI1.CompareTo(OBISI2);
                 }
                 catch
@@ -418,7 +417,7 @@ namespace DlmsImport
                     return 0;
                 }
             });
-            Arr1.Clear();
+            AllTags.Clear();
             List<DlmsTag> ListTags = new List<DlmsTag>();
             try
             {
@@ -427,7 +426,7 @@ namespace DlmsImport
                 // the tree is then built from whatever was added before the failure.
                 XDocument xmlTypes = XDocument.Load(PathXML + "Types.xml");
                 XDocument xmlParameters = XDocument.Load(PathXML + "Parameters.xml");
-                XDocument xmlArchieve = XDocument.Load(PathXML + "Archives.xml");
+                XDocument xmlArchive = XDocument.Load(PathXML + "Archives.xml");
                 Func<string, string> CutLastDot = delegate (string param)
                 {
                     param = param.Trim();
@@ -435,7 +434,7 @@ namespace DlmsImport
                     param = param.Replace("..", ".");
                     return param;
                 };
-                List<string> ExtendetCodes = new List<string>();
+                List<string> ExtendedCodes = new List<string>();
                 try
                 {
                     using (StreamReader r = new StreamReader(PathXML + "ExtendedCodes.csv", Encoding.GetEncoding(1251), false))
@@ -446,7 +445,7 @@ namespace DlmsImport
                         while (l != null)
                         {
                             l = r.ReadLine();
-                            if (l != null) ExtendetCodes.Add(l);
+                            if (l != null) ExtendedCodes.Add(l);
                         }
                     }
                 }
@@ -475,7 +474,7 @@ namespace DlmsImport
                         // A profile that cannot be named, has no capture objects, or captures no
                         // Clock is skipped entirely. Such a profile is not listed as unknown
                         // either.
-                        if (!GetArchiveFromXml(ref xmlArchieve, ref ExtendetCodes, OBISI, out TypeName, out ParameterName))
+                        if (!GetArchiveFromXml(ref xmlArchive, ref ExtendedCodes, OBISI, out TypeName, out ParameterName))
                             continue;
                         if (ProfGen.CaptureObjects.Count == 0)
                             continue;
@@ -491,7 +490,7 @@ namespace DlmsImport
                                 OBISitem OBISIRegister = new OBISitem(item.Key.Name.ToString());
                                 string ArchiveParname;
                                 string ArchiveParDesc;
-                                if (!GetParametersTagFromXML(ref xmlParameters, ref xmlTypes, ref ExtendetCodes, OBISIRegister, out ArchiveParname, out ArchiveParDesc))
+                                if (!GetParametersTagFromXML(ref xmlParameters, ref xmlTypes, ref ExtendedCodes, OBISIRegister, out ArchiveParname, out ArchiveParDesc))
                                     continue;
                                 // The archive tag name ends in "T" plus the captured register's E
                                 // group. Capture register 1.0.1.8.2.255 under type "Load" and
@@ -515,7 +514,7 @@ namespace DlmsImport
                     {
                         string FullName;
                         string FullDescript;
-                        if (!GetParametersTagFromXML(ref xmlParameters, ref xmlTypes, ref ExtendetCodes, OBISI, out FullName, out FullDescript))
+                        if (!GetParametersTagFromXML(ref xmlParameters, ref xmlTypes, ref ExtendedCodes, OBISI, out FullName, out FullDescript))
                         {
                             UnknownObjects.Add(val);
                             continue;
@@ -624,14 +623,14 @@ namespace DlmsImport
                 Logger.SendMessage(ex.Message);
                 System.Windows.MessageBox.Show(ex.Message);
             }
-            // Arr1 is refilled even when the lookup failed part-way, so a partial tree is still
+            // AllTags is refilled even when the lookup failed part-way, so a partial tree is still
             // shown.
             foreach (var item in ListTags)
             {
-                Arr1.Add(item);
+                AllTags.Add(item);
             }
             Reg1 = new RegistryModel();
-            Reg1.Arr1 = Arr1;
+            Reg1.Tags = AllTags;
             this._tree.Model = Reg1;
         }
         /// <summary>
@@ -771,7 +770,7 @@ namespace DlmsImport
                 List<DlmsTag> TagsToRead = new List<DlmsTag>();
                 // Runs on a worker thread and walks the shared tree. The stamp must be unique per
                 // call, which StateRead++ provides.
-                GetCheckedTags(ref Arr1, StateRead++, ref TagsToRead, !Scale);
+                GetCheckedTags(ref AllTags, StateRead++, ref TagsToRead, !Scale);
                 if (TagsToRead.Count == 0)
                     return;
                 if (Scale)
@@ -916,13 +915,13 @@ namespace DlmsImport
         {
             this.Dispatcher.Invoke(() =>
             {
-                Arr1.Clear();
+                AllTags.Clear();
                 foreach (var item in Tags)
                 {
-                    Arr1.Add(item);
+                    AllTags.Add(item);
                 }
                 Reg1 = new RegistryModel();
-                Reg1.Arr1 = Arr1;
+                Reg1.Tags = AllTags;
                 this._tree.Model = Reg1;
             });
         }
@@ -1251,31 +1250,31 @@ namespace DlmsImport
         {
             if (StopToken != null)
                 StopToken.Cancel();
-            OpenFileDialog dialog1 = new OpenFileDialog()
+            OpenFileDialog dialog = new OpenFileDialog()
             {
                 InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
                 Filter = "Dlms Export File (*.xlsx)|*xlsx|Service (*.xml)|*xml",
                 Multiselect = false,
                 CheckFileExists = true
             };
-            if (dialog1.ShowDialog() == true)
+            if (dialog.ShowDialog() == true)
             {
-                // The empty model is bound before Arr1 is cleared, so the tree no longer shows
+                // The empty model is bound before AllTags is cleared, so the tree no longer shows
                 // nodes that are being removed.
                 RegistryModel EmptyModel = new RegistryModel();
                 this._tree.Model = EmptyModel;
-                Arr1.Clear();
-                string extension = System.IO.Path.GetExtension(dialog1.FileName);
+                AllTags.Clear();
+                string extension = System.IO.Path.GetExtension(dialog.FileName);
                 if (extension.ToLower() == ".xlsx")
                 {
-                    if (!ParceXlsx(dialog1.FileName))
+                    if (!ParceXlsx(dialog.FileName))
                         return;
                 }
                 else if (extension.ToLower() == ".xml")
                 {
                     try
                     {
-                        GXDLMSObjectCollection val = GXDLMSObjectCollection.Load(dialog1.FileName);
+                        GXDLMSObjectCollection val = GXDLMSObjectCollection.Load(dialog.FileName);
                         AddToTable(val);
                     }
                     catch (Exception ex)
@@ -1290,7 +1289,7 @@ namespace DlmsImport
                     return;
                 }
                 Reg1 = new RegistryModel();
-                Reg1.Arr1 = Arr1;
+                Reg1.Tags = AllTags;
                 this._tree.Model = Reg1;
             }
         }
@@ -1310,15 +1309,15 @@ namespace DlmsImport
                 // saves all leaves and "No" saves only the checked ones.
                 bool IsOnlyChecked = false;
                 List<DlmsTag> Tags = new List<DlmsTag>();
-                GetCheckedTags(ref Arr1, StateRead++, ref Tags, true);
+                GetCheckedTags(ref AllTags, StateRead++, ref Tags, true);
                 if (Tags.Count > 0)
                 {
                     System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.YesNo;
                     System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Asterisk;
                     System.Windows.Forms.MessageBoxDefaultButton defbutton = System.Windows.Forms.MessageBoxDefaultButton.Button1;
                     System.Windows.Forms.MessageBoxOptions options = System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly;
-                    System.Windows.Forms.DialogResult result1 = System.Windows.Forms.MessageBox.Show(Properties.Resources.DialogSavingMessage, Properties.Resources.DialogSavingHeader, buttons, icon, defbutton, options);
-                    IsOnlyChecked = result1 == System.Windows.Forms.DialogResult.No;
+                    System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(Properties.Resources.DialogSavingMessage, Properties.Resources.DialogSavingHeader, buttons, icon, defbutton, options);
+                    IsOnlyChecked = result == System.Windows.Forms.DialogResult.No;
                 }
                 WriteXlsx(dialog.FileName, IsOnlyChecked);
             }
@@ -1342,16 +1341,16 @@ namespace DlmsImport
         /// </summary>
         private void ReadDeviceButton_Click(object sender, RoutedEventArgs e)
         {
-            if (Arr1.Count > 0)
+            if (AllTags.Count > 0)
             {
                 System.Windows.Forms.MessageBoxButtons buttons = System.Windows.Forms.MessageBoxButtons.YesNoCancel;
                 System.Windows.Forms.MessageBoxIcon icon = System.Windows.Forms.MessageBoxIcon.Asterisk;
                 System.Windows.Forms.MessageBoxDefaultButton defbutton = System.Windows.Forms.MessageBoxDefaultButton.Button3;
                 System.Windows.Forms.MessageBoxOptions options = System.Windows.Forms.MessageBoxOptions.DefaultDesktopOnly;
-                System.Windows.Forms.DialogResult result1 = System.Windows.Forms.MessageBox.Show(Properties.Resources.DialogReadingMessage, Properties.Resources.DialogReadingHeader, buttons, icon, defbutton, options);
-                if (result1 == System.Windows.Forms.DialogResult.Cancel)
+                System.Windows.Forms.DialogResult result = System.Windows.Forms.MessageBox.Show(Properties.Resources.DialogReadingMessage, Properties.Resources.DialogReadingHeader, buttons, icon, defbutton, options);
+                if (result == System.Windows.Forms.DialogResult.Cancel)
                     return;
-                else if (result1 == System.Windows.Forms.DialogResult.No)
+                else if (result == System.Windows.Forms.DialogResult.No)
                 {
                     ReadTagsTable(true);
                     return;
@@ -1467,11 +1466,11 @@ namespace DlmsImport
                 var Range = ws.Range[ColumnCell, RowCell];
                 // Value2 returns a 1-based array, which is why rows are indexed as i + 1.
                 object[,] Cells = Range.Value2;
-                var TY = Cells.GetUpperBound(0);
+                var rowCount = Cells.GetUpperBound(0);
 
                 List<DlmsTag> Tags = new List<DlmsTag>();
 
-                for (int i = 0; i < TY; i++)
+                for (int i = 0; i < rowCount; i++)
                 {
                     string name = GetCellValue(Cells[i + 1, Name]);
                     string dataType = GetCellValue(Cells[i + 1, DataType]);
@@ -1487,7 +1486,7 @@ namespace DlmsImport
                 }
                 foreach (var item in Tags)
                 {
-                    Arr1.Add(item);
+                    AllTags.Add(item);
                 }
                 // The workbook was opened read-only and is closed without saving.
                 wb.Close(false);

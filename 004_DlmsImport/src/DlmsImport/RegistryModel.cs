@@ -6,7 +6,7 @@ namespace DlmsImport
 {
     public class RegistryModel : ITreeModel
     {
-        public List<DlmsTag> Arr1 = new List<DlmsTag>();
+        public List<DlmsTag> Tags = new List<DlmsTag>();
 
         /// <summary>
         /// A null parent is the root and yields the top-level tags.
@@ -14,7 +14,7 @@ namespace DlmsImport
         public IEnumerable GetChildren(object parent)
         {
             var tag = parent as DlmsTag;
-            return parent == null ? Arr1 : tag != null ? tag.Child : new List<DlmsTag>();
+            return parent == null ? Tags : tag != null ? tag.Child : new List<DlmsTag>();
         }
 
         public bool HasChildren(object parent)
