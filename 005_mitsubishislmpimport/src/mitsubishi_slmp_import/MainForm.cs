@@ -39,11 +39,11 @@ namespace mitsubishi_slmp_import
         /// </summary>
         private void ReadCommandFile(string fileName)
         {
-            using (StreamReader TPSR = new StreamReader(fileName, Encoding.GetEncoding(1251)))
+            using (StreamReader reader = new StreamReader(fileName, Encoding.GetEncoding(1251)))
             {
                 while (true)
                 {
-                    string l = TPSR.ReadLine();
+                    string l = reader.ReadLine();
                     if (l == null) break;
                     if (l.Contains("\"CSVFile\""))
                     {
@@ -154,8 +154,7 @@ namespace mitsubishi_slmp_import
             // TypeInOPC.
             if (address.Length <= 1)
             {
-                var ss = new Symbol(symbol, ConvertType(ref type), type, "", "", "", "", "",comment);
-                Symbols.Add(ss);
+                Symbols.Add(new Symbol(symbol, ConvertType(ref type), type, "", "", "", "", "",comment));
                 return;
             }
             ParseAddress(address, ref dataType, ref memArea, ref memAddress, ref bitNum);
@@ -200,8 +199,7 @@ namespace mitsubishi_slmp_import
                                 int adr = start;
                                 for (int i=0;i<arraySize;i++)
                                 {
-                                    var ss1 = new Symbol(symbol + "[" + i.ToString() + "]", ConvertedType, type, "", memArea, adr.ToString(), bitn.ToString(), TypeInOPC,comment+"["+i.ToString()+"]");
-                                    Symbols.Add(ss1);
+                                    Symbols.Add(new Symbol(symbol + "[" + i.ToString() + "]", ConvertedType, type, "", memArea, adr.ToString(), bitn.ToString(), TypeInOPC,comment+"["+i.ToString()+"]"));
                                     bitn++;
                                     // The bit index rolls into the next address after bit 15.
                                     // Start 100 with bit 14 gives 100.14, 100.15, 101.0.
@@ -214,8 +212,7 @@ namespace mitsubishi_slmp_import
                         // array at 100 gives addresses 100, 102, 104 and so on.
                         for (int i=0;i<arraySize;i++)
                         {
-                            var ss1 = new Symbol(symbol + "[" + i.ToString() + "]", ConvertedType, type, "", memArea, (start + i*typeSize).ToString(), bitNum, TypeInOPC,comment+"["+i.ToString()+"]");
-                            Symbols.Add(ss1);
+                            Symbols.Add(new Symbol(symbol + "[" + i.ToString() + "]", ConvertedType, type, "", memArea, (start + i*typeSize).ToString(), bitNum, TypeInOPC,comment+"["+i.ToString()+"]"));
                         }
                     }
                     else
@@ -226,35 +223,25 @@ namespace mitsubishi_slmp_import
                         // only by name suffix and the fourth argument.
                         case "COUNTER":
                             TimeCounter = true;
-                            var ss1 = new Symbol(symbol + "-CS", "Bool", "BOOL", " (CS)-Bit", memArea, memAddress, bitNum, TypeInOPC,comment);
-                            Symbols.Add(ss1);
-                            var ss2 = new Symbol(symbol + "-CC", "Bool", "BOOL", " (CC)-Bit", memArea, memAddress, bitNum, TypeInOPC,comment);
-                            Symbols.Add(ss2);
-                            var ss3 = new Symbol(symbol + "-CN", "UInt16","INT", " (CN)-Word", memArea, memAddress, bitNum, TypeInOPC,comment);
-                            Symbols.Add(ss3);
+                            Symbols.Add(new Symbol(symbol + "-CS", "Bool", "BOOL", " (CS)-Bit", memArea, memAddress, bitNum, TypeInOPC,comment));
+                            Symbols.Add(new Symbol(symbol + "-CC", "Bool", "BOOL", " (CC)-Bit", memArea, memAddress, bitNum, TypeInOPC,comment));
+                            Symbols.Add(new Symbol(symbol + "-CN", "UInt16","INT", " (CN)-Word", memArea, memAddress, bitNum, TypeInOPC,comment));
                             break;
                         case "TIMER":
                             TimeCounter = true;
-                            var ss21 = new Symbol(symbol + "-TS", "Bool", "BOOL", " (TS)-Bit", memArea, memAddress, bitNum, TypeInOPC, comment);
-                            Symbols.Add(ss21);
-                            var ss22 = new Symbol(symbol + "-TC", "Bool", "BOOL", " (TC)-Bit", memArea, memAddress, bitNum, TypeInOPC, comment);
-                            Symbols.Add(ss22);
-                            var ss23 = new Symbol(symbol + "-TN", "UInt16", "INT", " (TN)-Word", memArea, memAddress, bitNum, TypeInOPC, comment);
-                            Symbols.Add(ss23);
+                            Symbols.Add(new Symbol(symbol + "-TS", "Bool", "BOOL", " (TS)-Bit", memArea, memAddress, bitNum, TypeInOPC, comment));
+                            Symbols.Add(new Symbol(symbol + "-TC", "Bool", "BOOL", " (TC)-Bit", memArea, memAddress, bitNum, TypeInOPC, comment));
+                            Symbols.Add(new Symbol(symbol + "-TN", "UInt16", "INT", " (TN)-Word", memArea, memAddress, bitNum, TypeInOPC, comment));
                             break;
                         case "RETENTIVETIMER":
                             TimeCounter = true;
-                            var ss31 = new Symbol(symbol + "-STS", "Bool", "BOOL", " (STS)-Bit", memArea, memAddress, bitNum, TypeInOPC, comment);
-                            Symbols.Add(ss31);
-                            var ss32 = new Symbol(symbol + "-STC", "Bool", "BOOL", " (STC)-Bit", memArea, memAddress, bitNum, TypeInOPC, comment);
-                            Symbols.Add(ss32);
-                            var ss33 = new Symbol(symbol + "-STN", "UInt16", "INT", " (STN)-Word", memArea, memAddress, bitNum, TypeInOPC, comment);
-                            Symbols.Add(ss33);
+                            Symbols.Add(new Symbol(symbol + "-STS", "Bool", "BOOL", " (STS)-Bit", memArea, memAddress, bitNum, TypeInOPC, comment));
+                            Symbols.Add(new Symbol(symbol + "-STC", "Bool", "BOOL", " (STC)-Bit", memArea, memAddress, bitNum, TypeInOPC, comment));
+                            Symbols.Add(new Symbol(symbol + "-STN", "UInt16", "INT", " (STN)-Word", memArea, memAddress, bitNum, TypeInOPC, comment));
                             break;
                         default:
                             string ConvertedType= ConvertType(ref type);
-                            var ss0 = new Symbol(symbol, ConvertedType, type, "", memArea, memAddress, bitNum, TypeInOPC,comment);
-                            Symbols.Add(ss0);
+                            Symbols.Add(new Symbol(symbol, ConvertedType, type, "", memArea, memAddress, bitNum, TypeInOPC,comment));
                             break;
                     }
             }
@@ -309,7 +296,7 @@ namespace mitsubishi_slmp_import
         void ParseAddress(string v, ref string dataType, ref string memArea, ref string memAddress, ref string bitNum)
         {
             bool ExtractBitNum = v.Contains('.');
-            memArea = ExtraxtMemArea(v[0], v[1], ExtractBitNum, dataType);
+            memArea = ExtractMemArea(v[0], v[1], ExtractBitNum, dataType);
             if (memArea != "")
             {
                 ExtractAddress(v, ExtractBitNum, ref memAddress, ref bitNum);
@@ -341,7 +328,7 @@ namespace mitsubishi_slmp_import
         /// gives "D", "SM400" gives "SM" and "ST5" gives "ST". An unknown prefix returns a string
         /// starting with "?", and ParseSymbolLine drops such tags.
         /// </summary>
-        string ExtraxtMemArea(char a1, char a2, bool bit, string dataType)
+        string ExtractMemArea(char a1, char a2, bool bit, string dataType)
         {
             string a = Convert.ToString(a1);
             if (!Char.IsDigit(a2)) a += Convert.ToString(a2);

@@ -16,18 +16,18 @@ namespace mitsubishi_slmp_import
         public bool SupportedRW = true;
         public bool RW = true;
 
-        public Symbol(string n, string t, string ia, string dt, string mar, string mad, string b, string l, string c)
+        public Symbol(string name, string typeInOPC, string interpretAs, string dataType, string memArea, string memAddress, string bit, string stringLen, string comment)
         {
             this.Selected = false;
-            this.Name = n;
-            this.TypeInOPC = t;
-            this.InterpretAs = ia;
-            this.DataType = dt;
-            this.MemArea = mar;
-            this.MemAddress = mad;
-            this.Bit = b;
-            this.StringLen = l;
-            this.Comment = c;
+            this.Name = name;
+            this.TypeInOPC = typeInOPC;
+            this.InterpretAs = interpretAs;
+            this.DataType = dataType;
+            this.MemArea = memArea;
+            this.MemAddress = memAddress;
+            this.Bit = bit;
+            this.StringLen = stringLen;
+            this.Comment = comment;
             // A TypeInOPC starting with "?" or an empty memory area marks the symbol unsupported;
             // a null argument throws here, outside the try.
             if (this.TypeInOPC.StartsWith("?") || this.MemArea == "")
@@ -53,7 +53,7 @@ namespace mitsubishi_slmp_import
 
                 // The parse only checks that the address is a decimal integer; any failure,
                 // including bad hex above, marks the symbol unsupported.
-                int test = int.Parse(this.MemAddress);
+                int.Parse(this.MemAddress);
             }
             catch (System.Exception)
             {

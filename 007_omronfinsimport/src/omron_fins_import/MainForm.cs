@@ -217,15 +217,14 @@ namespace omron_fins_import
     {
       // The tab-separated fields are name, type, address, then a fourth value. Lines with fewer
       // than four fields or an empty name add nothing.
-      string[] a = l.TrimStart(' ').Split('\t');
-      if ((a.Length > 3) && (a[0] != ""))
+      string[] fields = l.TrimStart(' ').Split('\t');
+      if ((fields.Length > 3) && (fields[0] != ""))
       {
-        if (a[2] == "")
+        if (fields[2] == "")
         {
           // C# evaluates arguments left to right, so the third argument already holds the value
           // ConvertType wrote back.
-          Symbol symbol = new Symbol(a[0], ConvertType(ref a[1]), a[1], "", "", "", "", "", a[3]);
-          Symbols.Add(symbol);
+          Symbols.Add(new Symbol(fields[0], ConvertType(ref fields[1]), fields[1], "", "", "", "", "", fields[3]));
         }
         else
         {
@@ -235,20 +234,20 @@ namespace omron_fins_import
           string comment = "";
           string arrayLength = "";
           bool isArray = false;
-          if (a[1].Contains('['))
+          if (fields[1].Contains('['))
           {
             // Splitting "INT[10]" on both brackets gives "INT", "10" and "".
-            string[] p = a[1].Split('[', ']');
-            a[1] = p[0];
+            string[] p = fields[1].Split('[', ']');
+            fields[1] = p[0];
             arrayLength = p[1];
-            if (a[1] != "STRING")
+            if (fields[1] != "STRING")
             {
               isArray = true;
             }
           }
           // The area kind ("Bit", "Word" or "Completion Flag") is written into the comment
           // variable, not into a type.
-          ParseAddress(a[2], ref comment, ref memArea, ref memAddress, ref bitNum);
+          ParseAddress(fields[2], ref comment, ref memArea, ref memAddress, ref bitNum);
 
           if ((memAddress != "") && (memArea != ""))
           {
@@ -262,38 +261,33 @@ namespace omron_fins_import
               // Elements are single values, so their length is cleared. A STRING[n] keeps n as its
               // length because it is not expanded.
               arrayLength = "";
-              string type = ConvertType(ref a[1]);
+              string type = ConvertType(ref fields[1]);
               for (int i = 0; i < len; i++)
               {
-                Symbol symbol = new Symbol(a[0] + "[" + i.ToString() + "]", type, a[1], comment, memArea, (offset + i).ToString(), bitNum, arrayLength, a[3] + "[" + i.ToString() + "]");
-                Symbols.Add(symbol);
+                Symbols.Add(new Symbol(fields[0] + "[" + i.ToString() + "]", type, fields[1], comment, memArea, (offset + i).ToString(), bitNum, arrayLength, fields[3] + "[" + i.ToString() + "]"));
               }
             }
             else
             {
               // This is a copy, because ConvertType rewrites COUNTER and TIMER to BOOL. The
-              // comparisons below still need the original a[1].
-              string t = a[1];
+              // comparisons below still need the original fields[1].
+              string t = fields[1];
               string type = ConvertType(ref t);
               // A counter or timer yields two symbols, _CF and _PV, that share one address.
               // Neither name goes through the duplicate check below.
-              if (a[1] == "COUNTER")
+              if (fields[1] == "COUNTER")
               {
-                Symbol symbol1 = new Symbol(a[0] + "_CF", type, t, "Completion Flag", "Counter Area (CNT)", memAddress, bitNum, arrayLength, a[3]);
-                Symbols.Add(symbol1);
-                Symbol symbol2 = new Symbol(a[0] + "_PV", type, t, "PV", "Counter Area (CNT)", memAddress, bitNum, arrayLength, a[3]);
-                Symbols.Add(symbol2);
+                Symbols.Add(new Symbol(fields[0] + "_CF", type, t, "Completion Flag", "Counter Area (CNT)", memAddress, bitNum, arrayLength, fields[3]));
+                Symbols.Add(new Symbol(fields[0] + "_PV", type, t, "PV", "Counter Area (CNT)", memAddress, bitNum, arrayLength, fields[3]));
               }
-              else if (a[1] == "TIMER")
+              else if (fields[1] == "TIMER")
               {
-                Symbol symbol1 = new Symbol(a[0] + "_CF", type, t, "Completion Flag", "Timer Area (TIM)", memAddress, bitNum, arrayLength, a[3]);
-                Symbols.Add(symbol1);
-                Symbol symbol2 = new Symbol(a[0] + "_PV", type, t, "PV", "Timer Area (TIM)", memAddress, bitNum, arrayLength, a[3]);
-                Symbols.Add(symbol2);
+                Symbols.Add(new Symbol(fields[0] + "_CF", type, t, "Completion Flag", "Timer Area (TIM)", memAddress, bitNum, arrayLength, fields[3]));
+                Symbols.Add(new Symbol(fields[0] + "_PV", type, t, "PV", "Timer Area (TIM)", memAddress, bitNum, arrayLength, fields[3]));
               }
               else
               {
-                Symbol symbol = new Symbol(a[0], type, t, comment, memArea, memAddress, bitNum, arrayLength, a[3]);
+                Symbol symbol = new Symbol(fields[0], type, t, comment, memArea, memAddress, bitNum, arrayLength, fields[3]);
                 // AddIndex is called until no earlier symbol has this name. Array elements and
                 // _CF/_PV pairs skip this check.
                 while (Symbols.Exists(x => x.Name == symbol.Name))
@@ -393,7 +387,7 @@ namespace omron_fins_import
     {
       v = v.Replace("%", "");
       bool bit = v.Contains('.');
-      memArea = ExtraxtMemArea(v[0], bit, ref dataType);
+      memArea = ExtractMemArea(v[0], bit, ref dataType);
       if (memArea != "")
       {
         ExtractAddress(v, bit, ref memAddress, ref bitNum);
@@ -426,7 +420,7 @@ namespace omron_fins_import
     /// A leading digit means CIO. T and C always report "Completion Flag", whether or not a dot is
     /// present. Other letters leave dataType unchanged.
     /// </summary>
-    private string ExtraxtMemArea(char v, bool bit, ref string dataType)
+    private string ExtractMemArea(char v, bool bit, ref string dataType)
     {
       if (Char.IsDigit(v))
       {
@@ -486,8 +480,8 @@ namespace omron_fins_import
     /// </summary>
     private string GetTagsTable()
     {
-      StringBuilder psb = new StringBuilder();
-      psb.AppendLine("Name;DataType;Access;Comment;MemoryArea;InterpretAs;MemoryAddress;BitAddress;Len");
+      StringBuilder sb = new StringBuilder();
+      sb.AppendLine("Name;DataType;Access;Comment;MemoryArea;InterpretAs;MemoryAddress;BitAddress;Len");
       foreach (DataGridViewRow r in MainDGV.Rows)
       {
         if ((bool)r.Cells[0].Value)
@@ -510,11 +504,11 @@ namespace omron_fins_import
                        r.Cells[5].Value?.ToString() + ";" +
                        addr + ";" +
                        bitAddr;
-            psb.AppendLine(s);
+            sb.AppendLine(s);
           }
         }
       }
-      return psb.ToString();
+      return sb.ToString();
     }
 
     /// <summary>
@@ -529,12 +523,12 @@ namespace omron_fins_import
         {
           return;
         }
-        bool v = (bool)MainDGV.Rows[e.RowIndex].Cells[0].Value;
+        bool state = (bool)MainDGV.Rows[e.RowIndex].Cells[0].Value;
         for (int i = e.RowIndex; i < MainDGV.Rows.Count; i++)
         {
           if ((MainDGV.Rows[i].Tag as Symbol).Supported == true)
           {
-            MainDGV.Rows[i].Cells[0].Value = !v;
+            MainDGV.Rows[i].Cells[0].Value = !state;
           }
         }
       }
@@ -544,25 +538,25 @@ namespace omron_fins_import
         {
           return;
         }
-        int c = MainDGV.SelectedRows.Count;
+        int selectedRowsCount = MainDGV.SelectedRows.Count;
         if (e.ColumnIndex == 0)
         {
           // With several rows selected, all supported selected rows flip to the opposite of the
           // clicked row's value. The selection is saved because the click itself changes it, and
           // CellContentClick restores it afterwards.
-          if (c > 1)
+          if (selectedRowsCount > 1)
           {
-            bool v = (bool)MainDGV.Rows[e.RowIndex].Cells[0].Value;
+            bool state = (bool)MainDGV.Rows[e.RowIndex].Cells[0].Value;
             foreach (DataGridViewRow r in MainDGV.SelectedRows)
             {
               if ((r.Tag as Symbol).Supported == true)
               {
-                r.Cells[0].Value = !v;
+                r.Cells[0].Value = !state;
               }
             }
             SaveSelection();
           }
-          else if (c > 0)
+          else if (selectedRowsCount > 0)
           {
             // Both branches flip exactly one checkbox, the one in the clicked row.
             if (e.RowIndex != MainDGV.SelectedRows[0].Cells[0].RowIndex)
@@ -706,7 +700,7 @@ namespace omron_fins_import
       if (MainDGV.SelectedRows.Count > 0)
       {
         AccessRCB.Enabled = true;
-        bool hasR = false, hasW = false;
+        bool hasReadOnly = false, hasReadWrite = false;
 
         foreach (DataGridViewRow r in MainDGV.SelectedRows)
         {
@@ -714,23 +708,23 @@ namespace omron_fins_import
           {
             if ((r.Tag as Symbol).RW)
             {
-              hasW = true;
+              hasReadWrite = true;
             }
             else
             {
-              hasR = true;
+              hasReadOnly = true;
             }
           }
         }
         // A mixed selection leaves the combo unchanged. The flag stops SelectedItem from firing
         // TextBoxTextChanged, which would rewrite every selected row's access.
-        if (hasW && (hasR == false))
+        if (hasReadWrite && (hasReadOnly == false))
         {
           AccessRCB_TextBoxTextChangedBlocked = true;
           AccessRCB.SelectedItem = ribbonLabel1;
           AccessRCB_TextBoxTextChangedBlocked = false;
         }
-        else if (hasR && (hasW == false))
+        else if (hasReadOnly && (hasReadWrite == false))
         {
           AccessRCB_TextBoxTextChangedBlocked = true;
           AccessRCB.SelectedItem = ribbonLabel2;
@@ -751,7 +745,7 @@ namespace omron_fins_import
       }
 
       // ribbonLabel1 stands for ReadWrite, and any other item for ReadOnly.
-      bool rw = (AccessRCB.SelectedItem == ribbonLabel1) ? true : false;
+      bool rw = AccessRCB.SelectedItem == ribbonLabel1;
 
       foreach (DataGridViewRow r in MainDGV.SelectedRows)
       {

@@ -18,19 +18,19 @@ namespace omron_fins_import
         int Index = 1;
         public bool Supported = true;
 
-        public Symbol(String n, String t, String ia, String dt, String mar, String mad, String b, String l, String c)
+        public Symbol(String name, String typeInOPC, String interpretAs, String dataType, String memArea, String memAddress, String bit, String stringLen, String comment)
         {
             Selected = false;
-            Name = n;
+            Name = name;
             DefaultName = Name;
-            TypeInOPC = t;
-            InterpretAs = ia;
-            DataType = dt;
-            MemArea = mar;
-            MemAddress = mad;
-            Bit = b;
-            StringLen = l;
-            Comment = c;
+            TypeInOPC = typeInOPC;
+            InterpretAs = interpretAs;
+            DataType = dataType;
+            MemArea = memArea;
+            MemAddress = memAddress;
+            Bit = bit;
+            StringLen = stringLen;
+            Comment = comment;
             // Symbols whose type starts with "?" or that have no memory area are flagged
             // unsupported.
             if(TypeInOPC.StartsWith("?") || MemArea == "")
