@@ -79,15 +79,15 @@ namespace SiemensImport
             if (DataType.IndexOf("array") >= 0)
             {
                 int Count = 0;
-                string DataType1 = "";
+                string ElementType = "";
                 int FirstIndex = 0;
 
-                if (ExtractArray(DataType, ref Count, ref DataType1, ref FirstIndex) == false)
+                if (ExtractArray(DataType, ref Count, ref ElementType, ref FirstIndex) == false)
                     return false;
 
                 // Bool arrays are packed 8 per byte and rounded up. For example, 10 bools take 2
                 // bytes.
-                if (DataType1 == "bool")
+                if (ElementType == "bool")
                 {
                     TotalNumByte += Count / 8;
                     if (Count % 8 > 0)
@@ -97,14 +97,14 @@ namespace SiemensImport
                 else
                 {
                     TotalNumBit = 0;
-                    int iCount = CalcLenType(DataType1);
+                    int ElementSize = CalcLenType(ElementType);
                               
                     // Element types of size 0, such as nested arrays or struct, are rejected, and so
                     // is an unknown element type of size -1.
-                    if (iCount <= 0)
+                    if (ElementSize <= 0)
                         return false;
 
-                    TotalNumByte += Count * iCount;                  
+                    TotalNumByte += Count * ElementSize;                  
                 }
 
                 // Выравнивание, т.к. после массива всегда будет другой тип, округляем в большую сторону
@@ -147,15 +147,15 @@ namespace SiemensImport
             OutData = "unknown_string";            
             try
             {
-                string[] csStr1 = DataType.Split('[');
-                if (csStr1.Length != 2)
+                string[] Parts = DataType.Split('[');
+                if (Parts.Length != 2)
                 {                    
                     OutData = DataType;
                     return 254;
                 }
                 // A negative or non-numeric length throws, and the method returns -1.
-                uint StringLen = UInt32.Parse(csStr1[1].Trim(']'));
-                OutData = csStr1[0];
+                uint StringLen = UInt32.Parse(Parts[1].Trim(']'));
+                OutData = Parts[0];
                 return (int)StringLen;
             }
             catch (System.Exception)
@@ -274,11 +274,11 @@ namespace SiemensImport
         {            
             // Returns the text between the first pair of quotes, e.g. 'DATA_BLOCK "Motor"' gives
             // Motor. A line with no quotes or with extra quotes yields an empty string.
-            string[] Strs1 = Line.Trim('"').Split('"');
-            if (Strs1.Length != 2)
+            string[] Parts = Line.Trim('"').Split('"');
+            if (Parts.Length != 2)
                 return String.Empty;
 
-            return Strs1[1];
+            return Parts[1];
         }
                 
         /// <summary>

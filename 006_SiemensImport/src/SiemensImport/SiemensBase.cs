@@ -22,7 +22,7 @@ namespace SiemensImport
         /// Set once, the first time an S7_Optimized_Access line is seen. Later lines are not
         /// checked again.
         /// </summary>
-        public bool OptimizationСhecked = false;
+        public bool OptimizationChecked = false;
         public bool CanByUse = true;
         public List<SiemensRawTag> Tags = new List<SiemensRawTag>();    //!< Содержит список тэгов
 
@@ -51,9 +51,9 @@ namespace SiemensImport
 
             str = str.Trim(' ');
 
-            if (!OptimizationСhecked && (str.IndexOf("S7_Optimized_Access", StringComparison.OrdinalIgnoreCase) >= 0))
+            if (!OptimizationChecked && (str.IndexOf("S7_Optimized_Access", StringComparison.OrdinalIgnoreCase) >= 0))
             {
-                OptimizationСhecked = true;
+                OptimizationChecked = true;
                 // A block is usable only if the attribute says FALSE. Otherwise the rest of the
                 // block is skipped and CanByUse is cleared.
                 if (str.IndexOf("FALSE", StringComparison.OrdinalIgnoreCase) < 0)

@@ -46,8 +46,7 @@ namespace SiemensImport
 
                 // Reading a nested struct consumes its lines from the same reader, so the loop
                 // goes on after END_STRUCT.
-                SiemensRawTag TmpVar = new SiemensRawTag(sr, ref TotalNumLine, str);
-                CurrentSiemensTag.Childs.Add(TmpVar);
+                CurrentSiemensTag.Childs.Add(new SiemensRawTag(sr, ref TotalNumLine, str));
             }
         }
     }

@@ -21,7 +21,7 @@ namespace SiemensImport
         public SiemensRawTag(StreamReader sr, ref int TotalNumLine, string Line)
         {
             Line = CommonFunc.DeleteSpaces(Line);
-            DeleteBraices(ref Line);                        
+            DeleteBraces(ref Line);                        
 
             // Only a single "//" gives a comment. A comment that itself contains "//" is dropped.
             string[] Strs = Line.Split(new string[] { @"//" }, StringSplitOptions.None);
@@ -31,7 +31,7 @@ namespace SiemensImport
             string[] NameData = Strs[0].Split(':');
             // A line without a colon throws, which aborts the whole block.
             if (NameData.Length < 2)
-                throw new Exception(Properties.Resources.NoСolon);
+                throw new Exception(Properties.Resources.NoColon);
 
             Name = CommonFunc.DeleteSpaces(NameData[0]);
             DataType = CommonFunc.DeleteSpaces(NameData[1]);
@@ -52,8 +52,7 @@ namespace SiemensImport
                     if (str.IndexOf("END_STRUCT", StringComparison.OrdinalIgnoreCase) >= 0)
                         break;
 
-                    SiemensRawTag StructVar = new SiemensRawTag(sr, ref TotalNumLine, str);
-                    Childs.Add(StructVar);
+                    Childs.Add(new SiemensRawTag(sr, ref TotalNumLine, str));
                 }
             }
         }
@@ -64,7 +63,7 @@ namespace SiemensImport
             this.DataType = dataType;            
         }
 
-        private void DeleteBraices(ref string Line)
+        private void DeleteBraces(ref string Line)
         {
             int FirstBrace = Line.IndexOf('{');
             int SecondBrace = Line.IndexOf('}');

@@ -54,8 +54,7 @@ namespace SiemensImport
                 if (!NeedParse)
                     continue;
 
-                SiemensRawTag TmpVar = new SiemensRawTag(sr, ref TotalNumLine, str);
-                Tags.Add(TmpVar);
+                Tags.Add(new SiemensRawTag(sr, ref TotalNumLine, str));
             }
         }
     }

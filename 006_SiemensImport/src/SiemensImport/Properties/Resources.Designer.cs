@@ -60,9 +60,9 @@ namespace SiemensImport.Properties {
         /// <summary>
         ///   Looks up a localized string similar to No colon between the tag name and its data type..
         /// </summary>
-        internal static string NoСolon {
+        internal static string NoColon {
             get {
-                return ResourceManager.GetString("NoСolon", resourceCulture);
+                return ResourceManager.GetString("NoColon", resourceCulture);
             }
         }
     }
