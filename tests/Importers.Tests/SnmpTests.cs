@@ -116,7 +116,7 @@ namespace Importers.Tests
             using (var driver = new FormDriver(typeof(snmp_import.MainForm), Command("V_02", "wrong")))
             {
                 WaitForTree(driver);
-                Assert.True(driver.Get<bool>("TimoutDetected"));
+                Assert.True(driver.Get<bool>("TimeoutDetected"));
                 Assert.True(driver.Get<ToolStripStatusLabel>("TimeoutWarning").Visible);
                 Assert.Empty(driver.Get<System.Collections.Generic.Dictionary<string, string>>("WalkResult"));
             }

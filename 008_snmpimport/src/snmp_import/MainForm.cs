@@ -17,11 +17,11 @@ namespace snmp_import
         /// <summary>
         /// Splits tree lines into name and sub-id at "(", ")" and spaces.
         /// </summary>
-        static readonly string[] sep1 = new []{"(", ")", " "};
+        static readonly string[] NameSeparators = new []{"(", ")", " "};
         /// <summary>
         /// Splits the index list after "Index: ", e.g. "a, b".
         /// </summary>
-        static readonly string[] sep2 = new []{",", " "};
+        static readonly string[] IndexSeparators = new []{",", " "};
         bool RunRescanAfterReadFromDevice = true;
         ConfigImport Config;
         string DataPath;
@@ -61,7 +61,7 @@ namespace snmp_import
         readonly object walkLocker = new object();
         bool WalkInProgress;
         int WalkProgress;
-        bool TimoutDetected;
+        bool TimeoutDetected;
         DateTime LastWalkDataArrivedDT;
         /// <summary>
         /// Number of OIDs per snmpget call.
@@ -550,8 +550,8 @@ namespace snmp_import
                         CheckValuePresents(n, tag);
                         if (tag.Type != "")
                         {
-                            n.ToolTipText += " ("+tag.Type+", "+(tag.Writible?"RW":"R")+")";
-                            if (tag.Writible && n.ImageIndex == 1)
+                            n.ToolTipText += " ("+tag.Type+", "+(tag.Writable?"RW":"R")+")";
+                            if (tag.Writable && n.ImageIndex == 1)
                             {
                                 n.ImageIndex = n.SelectedImageIndex = 7;
                             }
@@ -651,7 +651,7 @@ namespace snmp_import
                                            MainTree.Enabled = true;
                                            MainTree.Refresh();
                                            ProcessTSPB.Visible = false;
-                                           AnaliseLogForTranslateError();
+                                           AnalyseLogForTranslateError();
                                        }));
                 }
             }
@@ -661,7 +661,7 @@ namespace snmp_import
         /// These prefixes mark unresolved references in the snmptranslate output. An empty tree
         /// counts as an error and a partial one as a warning; answering Yes opens the log.
         /// </summary>
-        void AnaliseLogForTranslateError()
+        void AnalyseLogForTranslateError()
         {
             bool translateError = false;
             lock (Log)
@@ -714,7 +714,7 @@ namespace snmp_import
             if (s.Contains("+--"))
             {
                 int lev = CountLevel(s);
-                string[] varr = s.Substring(lev * 3).Split(sep1, StringSplitOptions.RemoveEmptyEntries);
+                string[] varr = s.Substring(lev * 3).Split(NameSeparators, StringSplitOptions.RemoveEmptyEntries);
                 if (varr.Length == 2)
                 {
                     LastNode = NodesForLevel[lev].Add(varr[0]);
@@ -742,31 +742,31 @@ namespace snmp_import
                 }
                 else if (varr.Length == 4)
                 {
-                    var scaler = NodesForLevel[lev].Add(varr[2]);
+                    var scalar = NodesForLevel[lev].Add(varr[2]);
                     // Writability is read from the access token; any "W" in it, as in "-RW-",
                     // marks the object writable.
-                    scaler.Tag = new TreeNodeTag(varr[1], FormOID(scaler, varr[3]), varr[0].Contains("W"));
+                    scalar.Tag = new TreeNodeTag(varr[1], FormOID(scalar, varr[3]), varr[0].Contains("W"));
                     // Columns of an entry whose table already has index names recorded become key
                     // columns (4) when listed as an index and plain table columns (6) otherwise.
                     // Everything else is a scalar (1), which SetTooltipsInTree later turns into 7
                     // if writable. This relies on the Index line being parsed before the column
                     // lines.
-                    if (scaler.Parent != null && scaler.Parent.Parent != null && Keys.ContainsKey(scaler.Parent.Parent.Text))
+                    if (scalar.Parent != null && scalar.Parent.Parent != null && Keys.ContainsKey(scalar.Parent.Parent.Text))
                     {
-                        if (Keys[scaler.Parent.Parent.Text].Contains(varr[2]))
+                        if (Keys[scalar.Parent.Parent.Text].Contains(varr[2]))
                         {
-                            scaler.SelectedImageIndex = scaler.ImageIndex = 4;
+                            scalar.SelectedImageIndex = scalar.ImageIndex = 4;
                         }
                         else
                         {
-                            scaler.SelectedImageIndex = scaler.ImageIndex = 6;
+                            scalar.SelectedImageIndex = scalar.ImageIndex = 6;
                         }
                     }
                     else
                     {
-                        scaler.SelectedImageIndex = scaler.ImageIndex = 1;
+                        scalar.SelectedImageIndex = scalar.ImageIndex = 1;
                     }
-                    NodesForLevel[lev + 1] = scaler.Nodes;
+                    NodesForLevel[lev + 1] = scalar.Nodes;
                 }
             }
             else if (s.Contains("Index: "))
@@ -782,7 +782,7 @@ namespace snmp_import
                     {
                         p.SelectedImageIndex = p.ImageIndex = 2;
                         // Skips the 7 characters of "Index: "; "Index: a, b" yields ["a", "b"].
-                        string[] varr = s.Substring(s.IndexOf("Index: ") + 7).Split(sep2, StringSplitOptions.RemoveEmptyEntries);
+                        string[] varr = s.Substring(s.IndexOf("Index: ") + 7).Split(IndexSeparators, StringSplitOptions.RemoveEmptyEntries);
                         for (int i = 0; i < varr.Length; i++)
                         {
                             string index = varr[i];
@@ -1100,7 +1100,7 @@ namespace snmp_import
                     }
                 }
             }
-            if (n.ImageIndex == 4 || n.ImageIndex == 6) //scalers
+            if (n.ImageIndex == 4 || n.ImageIndex == 6) //scalars
             {
                 e.Cancel = true;
                 if (n.Tag != null)
@@ -1162,7 +1162,7 @@ namespace snmp_import
                     string name = FindNode(nodes, GetNodeOidWithoutIndex(w.Key, index), out tntag);
                     if (tntag != null)
                     {
-                        indexList[index].Add(new TableCell(name, index, w.Key, w.Value, tntag.Type, tntag.Writible));
+                        indexList[index].Add(new TableCell(name, index, w.Key, w.Value, tntag.Type, tntag.Writable));
                     }
                     else
                     {
@@ -1178,7 +1178,7 @@ namespace snmp_import
                 foreach (TreeNode n in nodes)
                 {
                     var tag = n.Tag as TreeNodeTag;
-                    indexList["0"].Add(new TableCell(n.Text, "0", tag.Oid + ".0", "?", tag.Type, tag.Writible));
+                    indexList["0"].Add(new TableCell(n.Text, "0", tag.Oid + ".0", "?", tag.Type, tag.Writable));
                 }
             }
             var form = new TableForm(tableName, indexList);
@@ -1199,7 +1199,7 @@ namespace snmp_import
                         }
                         if (!contain)
                         {
-                            dataSet1.Tables[0].Rows.Add(tableName+"."+w.Name+"_"+w.Index.Replace(".", "_"), w.Type, w.Writible?"RW":"R", w.Oid, w.Value);
+                            dataSet1.Tables[0].Rows.Add(tableName+"."+w.Name+"_"+w.Index.Replace(".", "_"), w.Type, w.Writable?"RW":"R", w.Oid, w.Value);
                         }
                     }
                 }
@@ -1344,7 +1344,7 @@ namespace snmp_import
                             child.ImageIndex == 4 ||
                             child.ImageIndex == 5))
                         {
-                            continue; // только scalers, folders и unknown пропускаем. Таблицы оставляем.
+                            continue; // только scalars, folders и unknown пропускаем. Таблицы оставляем.
                         }
                     }
                     // BlockTableSelect lets the uncheck reach table nodes without BeforeCheck
@@ -1483,7 +1483,7 @@ namespace snmp_import
                             }
                             lock (dataSet1)
                             {
-                                dataSet1.Tables[0].Rows.Add(n.Text, nt.Type, nt.Writible?"RW":"R", indexOid, val);
+                                dataSet1.Tables[0].Rows.Add(n.Text, nt.Type, nt.Writable?"RW":"R", indexOid, val);
                             }
                         }
                     }
@@ -1573,7 +1573,7 @@ namespace snmp_import
         {
             if ((DateTime.Now-LastWalkDataArrivedDT).TotalSeconds > WalkTimeout)
             {
-                TimoutDetected = true;
+                TimeoutDetected = true;
                 if (snmpwalk != null)
                 {
                     try
@@ -1614,7 +1614,7 @@ namespace snmp_import
                 ReadFromDeviceTSSL.Text = Properties.Resources.ReadFromDevice;
                 ProcessTSPB.Visible = true;
                 WalkInProgress = true;
-                TimoutDetected = false;
+                TimeoutDetected = false;
                 TimeoutWarning.Visible = false;
                 WalkResult.Clear();
                 ClearLog();
@@ -1650,7 +1650,7 @@ namespace snmp_import
                 snmpwalk.StartInfo.RedirectStandardError = true;
                 snmpwalk.StartInfo.CreateNoWindow = true;
                 snmpwalk.EnableRaisingEvents = true;
-                snmpwalk.OutputDataReceived += Snmpsnmpwalk_OutputDataReceived;
+                snmpwalk.OutputDataReceived += Snmpwalk_OutputDataReceived;
                 snmpwalk.ErrorDataReceived += Snmpwalk_ErrorDataReceived;
                 try
                 {
@@ -1697,7 +1697,7 @@ namespace snmp_import
                 AddToLog(line, true);
                 if (line.StartsWith("Timeout"))
                 {
-                    TimoutDetected = true;
+                    TimeoutDetected = true;
                     return;
                 }
             }
@@ -1714,7 +1714,7 @@ namespace snmp_import
         /// with single spaces, so "host" is stored. Runs of spaces and any "=" inside a value are
         /// lost. A line with only a type label stores an empty value.
         /// </summary>
-        void Snmpsnmpwalk_OutputDataReceived(object sender, DataReceivedEventArgs e)
+        void Snmpwalk_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
             var sep = new[] {" ", "="};
             if (e.Data != null)
@@ -1787,7 +1787,7 @@ namespace snmp_import
                 if (snmpwalk != null)
                 {
                     StopWalkWatchdog();
-                    snmpwalk.OutputDataReceived -= Snmpsnmpwalk_OutputDataReceived;
+                    snmpwalk.OutputDataReceived -= Snmpwalk_OutputDataReceived;
                     snmpwalk.ErrorDataReceived -= Snmpwalk_ErrorDataReceived;
                     snmpwalk = null;
                     WalkInProgress = false;
@@ -1809,7 +1809,7 @@ namespace snmp_import
                                                    RunRescanAfterReadFromDevice = false;
                                                }
                                                CorrectFirstColumnWidth();
-                                               if (TimoutDetected)
+                                               if (TimeoutDetected)
                                                {
                                                    TimeoutWarning.Visible = true;
                                                }
@@ -1979,14 +1979,14 @@ namespace snmp_import
             {
                 string line = r.Field<string>(0)+";"+
                               ConvertDataType(r.Field<string>(1))+";"+
-                              ConwertAccess(r.Field<string>(2))+";"+
+                              ConvertAccess(r.Field<string>(2))+";"+
                               "."+r.Field<string>(3);
                 sb.AppendLine(line);
             }
             return sb.ToString();
         }
 
-        string ConwertAccess(string v)
+        string ConvertAccess(string v)
         {
             if (v == "RW")
             {
@@ -2135,7 +2135,7 @@ namespace snmp_import
                 snmpget.StartInfo.RedirectStandardError = true;
                 snmpget.StartInfo.CreateNoWindow = true;
                 snmpget.EnableRaisingEvents = true;
-                snmpget.OutputDataReceived += Snmpsnmpget_OutputDataReceived;
+                snmpget.OutputDataReceived += Snmpget_OutputDataReceived;
                 snmpget.ErrorDataReceived += Snmpget_ErrorDataReceived;
                 try
                 {
@@ -2226,7 +2226,7 @@ namespace snmp_import
             {
                 if (snmpget != null)
                 {
-                    snmpget.OutputDataReceived -= Snmpsnmpget_OutputDataReceived;
+                    snmpget.OutputDataReceived -= Snmpget_OutputDataReceived;
                     snmpget.ErrorDataReceived -= Snmpget_ErrorDataReceived;
                     snmpget = null;
                 }
@@ -2237,7 +2237,7 @@ namespace snmp_import
         /// Same line format as the walk output. The value goes to WalkResult and to every grid row
         /// with exactly this OID.
         /// </summary>
-        void Snmpsnmpget_OutputDataReceived(object sender, DataReceivedEventArgs e)
+        void Snmpget_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
             var sep = new[] {" ", "="};
             if (e.Data != null)
@@ -2475,7 +2475,7 @@ namespace snmp_import
                 var tag = e.Node.Tag as TreeNodeTag;
                 if (e.Node.Checked && tag != null)
                 {
-                    if (e.Node.ImageIndex == 1 || e.Node.ImageIndex == 5 || e.Node.ImageIndex == 7) //scalers
+                    if (e.Node.ImageIndex == 1 || e.Node.ImageIndex == 5 || e.Node.ImageIndex == 7) //scalars
                     {
                         foreach (DataGridViewRow k in MainDGV.Rows)
                         {
@@ -3302,13 +3302,13 @@ namespace snmp_import
         {
             public string Oid;
             public readonly string Type;
-            public readonly bool Writible;
+            public readonly bool Writable;
 
-            public TreeNodeTag(string t, string o, bool w)
+            public TreeNodeTag(string type, string oid, bool writable)
             {
-                Type = t;
-                Oid = o;
-                Writible = w;
+                Type = type;
+                Oid = oid;
+                Writable = writable;
             }
         }
 
@@ -3318,16 +3318,16 @@ namespace snmp_import
         public class TableCell
         {
             public string Index, Name, Oid, Value, Type;
-            public bool Writible;
+            public bool Writable;
 
-            public TableCell(string n, string index, string o, string v, string t, bool w)
+            public TableCell(string name, string index, string oid, string value, string type, bool writable)
             {
-                Name = n;
+                Name = name;
                 Index = index;
-                Oid = o;
-                Value = v;
-                Type = t;
-                Writible = w;
+                Oid = oid;
+                Value = value;
+                Type = type;
+                Writable = writable;
             }
         }
     }
