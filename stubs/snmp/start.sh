@@ -12,7 +12,7 @@
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 if [ "${1:-}" = setup ]; then work=$2; exe=${3:-}; else work=$(mktemp -d); exe=${1:-}; fi
-exe=${exe:-$here/../../008_snmpimport/src/snmp_import/bin/Debug/net48/snmp_import.exe}
+exe=${exe:-$here/../../snmp_import/src/snmp_import/bin/Debug/net48/snmp_import.exe}
 mkdir -p "$work"
 
 data="/usr/share/AlvaVio/Multi-Protocol MasterOPC Server/SERVERIMPORT/SNMP"
