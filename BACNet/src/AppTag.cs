@@ -73,8 +73,7 @@ namespace BACNet
         /// </summary>
         public ContextTag ToContextTag(int index)
         {
-            var tag = new ContextTag {TagNumber = (byte) index, Content = Content};
-            return tag;
+            return new ContextTag {TagNumber = (byte) index, Content = Content};
         }
 
         protected bool Equals(AppTag other)

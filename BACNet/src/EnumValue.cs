@@ -49,9 +49,8 @@ namespace BACNet
 
         private static Dictionary<TEnum, string> InitNames()
         {
-			var nameValues = typeof(TEnum).GetEnumValues().Cast<TEnum>().ToDictionary(enValue => enValue,
+			return typeof(TEnum).GetEnumValues().Cast<TEnum>().ToDictionary(enValue => enValue,
 				enValue => enValue.ToString(CultureInfo.InvariantCulture));
-            return nameValues;
         }
 
         protected bool Equals(EnumValue<TEnum> other)

@@ -195,9 +195,7 @@ namespace BACNet
         /// </summary>
         public override List<byte> GetBytes()
         {
-            var tags = this.GetTags();
-            var result = tags.SelectMany(tg => tg.GetBytes()).ToList();
-            return result;
+            return this.GetTags().SelectMany(tg => tg.GetBytes()).ToList();
         }
 
         /// <summary>

@@ -51,8 +51,7 @@ namespace BACNet
             }
             cTag.SubTags = ctags.ToArray();
 
-            var bytes = tags.SelectMany(tag => tag.GetBytes()).ToList();
-            return bytes;
+            return tags.SelectMany(tag => tag.GetBytes()).ToList();
         }
 
         protected bool Equals(ReadAccessSpecification other)

@@ -44,8 +44,7 @@ namespace BACNet
             }
             tags.Add(complexTag);
             // The bytes of each tag are joined in list order with no separator.
-            var list = tags.SelectMany(t => t.GetBytes()).ToList();
-            return list;
+            return tags.SelectMany(t => t.GetBytes()).ToList();
         }
 
         public override bool Equals(object obj)

@@ -13,10 +13,8 @@ namespace BACNet
                 tagDictionaries.Add(TagParser.ReadSequence(stream, 2));
             }
 
-            var readPropertyMultipleRequest = new ReadPropertyMultipleRequest(
+            return new ReadPropertyMultipleRequest(
                 tagDictionaries.Select(GetReadAccessSpecification));
-
-            return readPropertyMultipleRequest;
         }
 
         private ReadAccessSpecification GetReadAccessSpecification(Dictionary<byte, ContextTag> dictionary)

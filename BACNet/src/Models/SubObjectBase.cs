@@ -136,10 +136,9 @@ namespace BACNet.Models
         /// </summary>
         private List<ReadPropertyAccessResult> ReadAllProperties(PropertyIdEnum propertyIdentifier)
         {
-            var readResult = PropertyDict
+            return PropertyDict
                 .Where(propKey=> propKey.Key != PropertyIdEnum.PropertyList)
                 .Select(pair => new ReadPropertyAccessResult(pair.Key, pair.Value)).ToList();
-            return readResult;
         }
 
         /// <summary>
