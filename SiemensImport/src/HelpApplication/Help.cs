@@ -43,7 +43,7 @@ namespace HelpApplication
                         // line is not recognised.
                         if (line.IndexOf(@"name = ""GLOBALHELP""", StringComparison.OrdinalIgnoreCase) > 0)
                         {
-                            GLOBALHELP = GetValueFromString(line) == "true" ? true : false;
+                            GLOBALHELP = GetValueFromString(line) == "true";
                             // As soon as GLOBALHELP is false, reading stops, so any prefix line
                             // after it is never read.
                             if (GLOBALHELP == false)
